@@ -1,0 +1,108 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+
+namespace CymeRo.Menu
+{
+    [AddComponentMenu("SYVATOR and guild Zalreria/Menu/Settings Panel")]
+    public class SettingsPanel : MonoBehaviour
+    {
+        [Tooltip("Ползуток")]
+        public Slider slider;
+        [Tooltip("Текст ввода/Значение")]
+        public TMP_InputField valueText;
+        
+        [Tooltip("Максимальное значение")]
+        public float maxValue;
+        [Tooltip("Множитель значения")]
+        public float factorValue;
+
+        public float valueSetting { get; private set; }
+        public delegate void ChangeValue(float changeValue);
+        public event ChangeValue OnChangeValueEvent;
+
+        private void OnChangeValueSetting(float changeValue)
+        {
+            valueSetting = changeValue;
+            OnChangeValueEvent?.Invoke(valueSetting);
+        }
+
+        private void Awake()
+        {
+            valueText.onEndEdit.AddListener(CheckMaxValue);
+            slider.onValueChanged.AddListener((float a) =>
+            {
+                ChangeValueText(slider.value);
+                OnChangeValueSetting(slider.value);
+            });
+
+            // Typed text is divided by 100, e.g. "75" sets 0.75; text that does not parse is
+            // ignored.
+            valueText.onValueChanged.AddListener((string a) =>
+            {
+                float parsedValue;
+                if (!float.TryParse(valueText.text, out parsedValue))
+                {
+                    return;
+                }
+                ChangeValueSlider(parsedValue / 100);
+                OnChangeValueSetting(parsedValue / 100);
+            });
+
+        }
+
+        /// <summary>
+        /// Stores the value and updates both text and slider, so the value is set even when the
+        /// slider already holds it.
+        /// </summary>
+        public void SetValueSetting(float newValue)
+        {
+            OnChangeValueSetting(newValue);
+            ChangeValueText(newValue);
+            ChangeValueSlider(newValue);
+        }
+
+        void ChangeValueText(float newValue)
+        {
+            if (newValue != 0)
+            {
+                valueText.text = Mathf.FloorToInt((factorValue) * newValue).ToString();
+            }
+            else
+            {
+                valueText.text = 0.ToString();
+            }
+        }
+
+        void ChangeValueSlider(float newValue)
+        {
+            if (newValue != 0)
+            {
+                slider.value = newValue;
+            }
+            else
+            {
+                slider.value = 0;
+            }
+        }
+
+        void CheckMaxValue(string curValue)
+        {
+            float curIntValue;
+            if (!float.TryParse(curValue, out curIntValue))
+            {
+                return;
+            }
+
+            // Only the upper bound is enforced; a typed value above maxValue is cut down to it,
+            // and the text is rewritten through factorValue.
+            if(curIntValue > maxValue)
+            {
+                curIntValue = maxValue;
+            }
+
+            ChangeValueText(curIntValue / factorValue);
+
+        }
+    }
+}

@@ -1,0 +1,79 @@
+using UnityEngine;
+using Xsolla.Demo;
+
+namespace CymeRo.UI
+{
+    [AddComponentMenu(itemName: "IPO N7 and guild Zalreria/UI/Main Button")]
+    public class UIMainButton : MonoBehaviour
+    {
+        [HideInInspector()]
+        public GameManager gameManager;
+        public SimpleButton simpleButton;
+
+        /// <summary>
+        /// Looks the GameManager up by object name until it is found; a scene without an object
+        /// named "GameManager" throws here.
+        /// </summary>
+        private void Update()
+        {
+            if (gameManager == null)
+            {
+                gameManager = GameObject.Find("GameManager").GetComponent<GameManager>();
+            }
+        }
+
+        public void OnNextScene(int nextScene)
+        {
+            // Menu state 20 starts a battle, so supply is spent before the menu switches.
+            if (nextScene == 20) //Старт битвы
+            {
+                gameManager.thisUser.SpendSupply();
+            }
+
+            // Progress is saved only for a ready, non-demo user, and before the state changes.
+            if (gameManager.isReadyUser && !gameManager.demoUser)
+            {
+                gameManager.SaveUser(false);
+            }
+            MenuState curScene = (MenuState)nextScene;
+            gameManager.ChangeMenu(curScene);
+        }
+
+        public void OnChangeLanguage(int newLanguage)
+        {
+            gameManager.ChangeLanguage(newLanguage);
+        }
+
+        public void OnSaveUser(bool exitGame)
+        {
+            // Demo users are never saved; their data is cleared instead.
+            if(!gameManager.demoUser)
+            {
+                gameManager.SaveUser(true);
+            }
+            else
+            {
+                gameManager.ClearDemoUser();
+            }
+
+            // When exiting, the simple button's click runs first, then the waiting overlay shows
+            // and closeGame is set.
+            if (exitGame)
+            {
+                simpleButton.onClick.Invoke();
+
+                gameManager.waitingProgress.SetActive(true);
+                gameManager.closeGame = true;
+            }
+        }
+
+        /// <summary>
+        /// Opens the password-reset page in the browser and returns the menu to authorization.
+        /// </summary>
+        public void OnResetPasworldWEB()
+        {
+            Application.OpenURL(url: "https://xl-widget.xsolla.com/reset-password?projectId=YOUR_PROJECT_ID");
+            gameManager.menuStateMachine.SetState(MenuState.Authorization);
+        }
+    }
+}
