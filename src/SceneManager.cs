@@ -101,6 +101,9 @@ namespace CymeRo
 
         public void StartAds(string nameVideo)
         {
+            // The match start waits in FixedUpdate until OnUnityAdsDidFinish clears the flag.
+            showAds = true;
+            Advertisement.Show(nameVideo);
         }
 
         public void OnUnityAdsReady(string placementId)
@@ -402,6 +405,7 @@ namespace CymeRo
 
         private void ChangeGraphicsSetting(int value)
         {
+            QualitySettings.SetQualityLevel(value);
         }
     }
 }

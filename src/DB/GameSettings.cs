@@ -3,7 +3,7 @@ using Proyecto26;
 
 namespace CymeRo.DB
 {
-    [System.Serializable]
+    [global::System.Serializable]
     public class GameSettings
     {
         [HideInInspector]

@@ -205,7 +205,7 @@ namespace CymeRo.System
                     }
                 }
             }
-            // Every 150 s the AI damage multiplier doubles.
+            // Every 150 s the AI bonus doubles (see SetBonusAI).
             if (bonusTimerAI <= 0)
             {
                 SetBonusAI();
@@ -256,10 +256,10 @@ namespace CymeRo.System
                 if (unitGroup.Count < unitMaxCount && queuePurchasesList.Count == 0 && gold >= curAIBehavior.procedurePurchasingUnits[curNumPurchasingUnits])
                 {
                     // The index advances before buying. The entry bought is the one after the
-                    // entry compared with gold, and the index returns to 0 when it reaches the
-                    // last position.
+                    // entry compared with gold, and the index returns to 0 when it passes the
+                    // last position, so every entry is bought in turn.
                     curNumPurchasingUnits++;
-                    if (curNumPurchasingUnits == curAIBehavior.procedurePurchasingUnits.Count - 1)
+                    if (curNumPurchasingUnits == curAIBehavior.procedurePurchasingUnits.Count)
                     {
                         curNumPurchasingUnits = 0;
                     }
@@ -516,7 +516,8 @@ namespace CymeRo.System
         /// </summary>
         private void SetBonusAI()
         {
-            // Damage() multiplies AI hits by this value.
+            // Damage() scales AI hits by (1 + bonusAI), so doubling widens the gap: -0.1 (ten
+            // percent weaker) becomes -0.2, 0.1 (ten percent stronger) becomes 0.2.
             bonusAI *= 2;
         }
     }
@@ -632,8 +633,10 @@ namespace CymeRo.System
                 float curDamage = damage - target.armor;
                 // A value from 0 to 99 must exceed dodgeMelee: dodge 30 lets 69 of 100 hits land.
                 int curChange = Random.Range(0, 100);
+                // An AI side's damage is scaled by (1 + bonusAI): -0.1 is ten percent weaker,
+                // 0.1 ten percent stronger.
                 if (myBase.aI)
-                    curDamage *= myBase.bonusAI;
+                    curDamage *= (1 + myBase.bonusAI);
                 if (curDamage > 0 && curDistance <= distanceAttack && curChange > target.dodgeMelee)
                 {
                     target.health -= curDamage;
