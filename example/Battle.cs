@@ -64,7 +64,6 @@ namespace Example
                 tower.distanceAttack = 18f;
                 tower.cooldown = 1.5f;
                 tower.shell = shell;
-                tower.enabled = false;
                 components.attackPoints.Add(tower);
             }
             return root.AsPrefab();

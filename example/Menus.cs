@@ -98,7 +98,8 @@ namespace Example
             GameObject buttons = Child(t, "buttons");
             menu.buttonsUI = new List<GameObject> { buttons };
             menu.palyButtons = new[] { Click(buttons.transform, "play", m => m.GetComponent<UIMainButton>().OnNextScene((int)MenuState.GameMenu)), Add<Button>(buttons.transform, "playInactive").gameObject };
-            menu.buttonAds = Click(buttons.transform, "ads", m => m.GetComponent<MainMenu>().OnShowAds("RewardedVideo"), "Watch an ad: weaker enemy, x5 experience");
+            menu.buttonAds = Click(buttons.transform, "ads", m => m.GetComponent<MainMenu>().OnShowAds("RewardedVideo"));
+            Label(menu.buttonAds.transform, "label", "Watch an ad: weaker enemy, x5 experience", "Реклама: слабее враг, опыт x5");
             Click(buttons.transform, "rename", m => m.GetComponent<MainMenu>().OnRenameUser());
             Click(buttons.transform, "settings", m => m.GetComponent<MainMenu>().OnOpenSettingWindow());
             Click(buttons.transform, "english", m => m.GetComponent<UIMainButton>().OnChangeLanguage(0));

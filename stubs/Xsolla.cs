@@ -69,6 +69,7 @@ namespace Xsolla.Login
 
         readonly Dictionary<string, string> nicknames = new Dictionary<string, string>();
         string username;
+        GameObject profileShown;
 
         public void SignIn()
         {
@@ -86,10 +87,25 @@ namespace Xsolla.Login
             username = name;
             byte[] hash = MD5.HashData(Encoding.UTF8.GetBytes(name));
             string id = new Guid(hash).ToString();
-            // The main menu opens first; the profile and user data reach it as the SDK answers.
             menuStateMachine.SetState(MenuState.Main);
-            onNickname.Invoke(nicknames.TryGetValue(name, out string nick) ? nick : name);
+            profileShown = menuStateMachine.shown;
+            onNickname.Invoke(Nickname());
             onUserData.Invoke("{\"id\":\"" + id + "\",\"username\":\"" + name + "\"}");
+        }
+
+        /// <summary>Each main menu that opens while signed in gets the account's nickname.</summary>
+        private void Update()
+        {
+            if (username != null && menuStateMachine._state == MenuState.Main && menuStateMachine.shown != profileShown)
+            {
+                profileShown = menuStateMachine.shown;
+                onNickname.Invoke(Nickname());
+            }
+        }
+
+        string Nickname()
+        {
+            return nicknames.TryGetValue(username, out string nick) ? nick : username;
         }
 
         public void SetNickname(string nickname)
@@ -100,6 +116,7 @@ namespace Xsolla.Login
 
         public void SignOut()
         {
+            username = null;
             menuStateMachine.SetState(MenuState.Authorization);
         }
     }

@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using Proyecto26;
 
@@ -110,8 +109,7 @@ namespace CymeRo.DB
         /// </summary>
         public void SaveUserDB(string url, bool isDemo)
         {
-            // A record without an id has no place in Users: "Users/.json" would replace them all.
-            if (!isDemo && !string.IsNullOrEmpty(userID))
+            if (!isDemo)
             {
                 RestClient.Put(url + "Users/" + userID + ".json", this);
             }

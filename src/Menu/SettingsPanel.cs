@@ -95,13 +95,13 @@ namespace CymeRo.Menu
             }
 
             // Only the upper bound is enforced; a typed value above maxValue is cut down to it,
-            // and the text is rewritten through factorValue.
+            // and the value, text and slider are set through factorValue.
             if(curIntValue > maxValue)
             {
                 curIntValue = maxValue;
             }
 
-            ChangeValueText(curIntValue / factorValue);
+            SetValueSetting(curIntValue / factorValue);
 
         }
     }
