@@ -29,6 +29,9 @@ namespace CymeRo.System
             transform.parent.LookAt(pointFlight);
         }
 
+        /// <summary>
+        /// Полёт снаряда
+        /// </summary>
         private void FixedUpdate()
         {
             if (!isFlight)

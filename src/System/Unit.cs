@@ -144,6 +144,9 @@ namespace CymeRo.System
             enabled = false;
         }
 
+        /// <summary>
+        /// Смерть, поиск целей, движение и удары
+        /// </summary>
         private void FixedUpdate()
         {
             if (health <= 0)
