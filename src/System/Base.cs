@@ -495,8 +495,10 @@ namespace CymeRo.System
         /// </summary>
         public void CancelQueueBase()
         {
-            // Setting 0 rather than -1 makes the next FixedUpdate finish the upgrade at once.
-            timerQueuePurchaseBase = 0;
+            // Setting 0 rather than -1 makes the next FixedUpdate finish an upgrade in progress at
+            // once; with none in progress (-1) there is nothing to finish.
+            if (timerQueuePurchaseBase != -1f)
+                timerQueuePurchaseBase = 0;
         }
 
         /// <summary>

@@ -65,6 +65,7 @@ namespace CymeRo.System
         private float checkTimer;
         private float strikeTimer;
         private bool isDead;
+        private bool isStopped;
 
         private void Awake()
         {
@@ -139,9 +140,10 @@ namespace CymeRo.System
         /// </summary>
         public void Stop()
         {
+            // It stays enabled: a unit spawned after the end and disabled before its Start would
+            // run StartUnit, and its full health, when ClearScene enables it to die.
             agent.isStopped = true;
-            // Disabled until ClearScene enables it again to die.
-            enabled = false;
+            isStopped = true;
         }
 
         /// <summary>
@@ -171,7 +173,7 @@ namespace CymeRo.System
                 targetFinde.allyTarget.Remove(this);
                 targetFinde.CheckAllyTarget();
             }
-            if (iAmBuilding)
+            if (iAmBuilding || isStopped)
                 return;
 
             if (!aITarget.CheckTarget())

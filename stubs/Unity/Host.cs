@@ -105,22 +105,26 @@ public static class Host
         (Cursor.visible, Cursor.lockState) = (true, CursorLockMode.None);
     }
 
-    /// <summary>Start where due, then the picked method, on the behaviours that existed before the pass.</summary>
+    /// <summary>
+    /// Every Start that is due, as Unity runs them before a phase, then the picked method, on the
+    /// behaviours that existed before the pass.
+    /// </summary>
     static void Pass(Func<Hooks, MethodInfo> pick)
     {
-        foreach (MonoBehaviour mb in behaviours.ToArray())
+        MonoBehaviour[] all = behaviours.ToArray();
+        foreach (MonoBehaviour mb in all)
         {
-            MethodInfo method = pick?.Invoke(mb.hooks);
-            if (mb.started && method == null || !Ready(mb))
-                continue;
-            if (!mb.started)
+            if (!mb.started && Ready(mb))
             {
                 mb.started = true;
                 Call(mb, mb.hooks.start);
-                if (!Ready(mb))
-                    continue;
             }
-            Call(mb, method);
+        }
+        foreach (MonoBehaviour mb in all)
+        {
+            MethodInfo method = pick?.Invoke(mb.hooks);
+            if (method != null && mb.started && Ready(mb))
+                Call(mb, method);
         }
     }
 
