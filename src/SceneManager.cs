@@ -284,6 +284,9 @@ namespace CymeRo
                 curBase.enabled = true;
                 curBase.thisBase.enabled = true;
                 curBase.SetUpBase();
+                // The learned bonuses of the base's race, now that the race is drawn; ClearScene
+                // clears them.
+                curBase.AddBonusesStats();
             }
 
             uIManager.sceneManager = this;
