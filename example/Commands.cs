@@ -14,7 +14,7 @@ namespace Example
 {
     public class Commands
     {
-        public const float frame = 0.05f;
+        public const float frame = 1f / 60f;
 
         /// <summary>Runs one typed line and gives back what it prints.</summary>
         public string Run(string line)
