@@ -74,17 +74,16 @@ namespace Example
             return root;
         }
 
-        static SettingsPanel[] SettingsWindow(Transform parent, GameObject window)
+        /// <summary>The five settings panels in the window, set on the menu's fields of their names.</summary>
+        static void SettingsWindow(Component menu, GameObject window)
         {
-            string[] names = { "graphicsSetting", "volumeGameSetting", "cameraSensitivityAxisX", "cameraSensitivityAxisY", "cameraScroll" };
-            SettingsPanel[] panels = new SettingsPanel[names.Length];
-            for (int i = 0; i < names.Length; i++)
+            foreach (string name in new[] { "graphicsSetting", "volumeGameSetting", "cameraSensitivityAxisX", "cameraSensitivityAxisY", "cameraScroll" })
             {
-                panels[i] = Fill(Add<SettingsPanel>(window.transform, names[i]));
-                panels[i].maxValue = 100f;
-                panels[i].factorValue = 100f;
+                SettingsPanel panel = Fill(Add<SettingsPanel>(window.transform, name));
+                panel.maxValue = 100f;
+                panel.factorValue = 100f;
+                Set(menu, name, panel);
             }
-            return panels;
         }
 
         static GameObject BuildMainMenu()
@@ -133,12 +132,7 @@ namespace Example
 
             // Settings window.
             menu.settingsWindow = Child(t, "settingsWindow", false);
-            SettingsPanel[] panels = SettingsWindow(t, menu.settingsWindow);
-            menu.graphicsSetting = panels[0];
-            menu.volumeGameSetting = panels[1];
-            menu.cameraSensitivityAxisX = panels[2];
-            menu.cameraSensitivityAxisY = panels[3];
-            menu.cameraScroll = panels[4];
+            SettingsWindow(menu, menu.settingsWindow);
             Click(menu.settingsWindow.transform, "save", m => m.GetComponent<MainMenu>().ChangeSettings(), "Save");
 
             // Races, units and ability learning.
@@ -218,12 +212,7 @@ namespace Example
             // Settings window.
             ui.settingsWindow = Child(t, "settingsWindow", false);
             ui.uIEnterSettingsWindow = ui.settingsWindow.AddComponent<UIEnter>();
-            SettingsPanel[] panels = SettingsWindow(t, ui.settingsWindow);
-            ui.graphicsSetting = panels[0];
-            ui.volumeGameSetting = panels[1];
-            ui.cameraSensitivityAxisX = panels[2];
-            ui.cameraSensitivityAxisY = panels[3];
-            ui.cameraScroll = panels[4];
+            SettingsWindow(ui, ui.settingsWindow);
             Click(ui.settingsWindow.transform, "save", m => m.GetComponent<UIManager>().ChangeSettings(), "Save");
             ui.panelsUI = new List<GameObject> { top.gameObject, bottom.gameObject };
             ui.uIEnter = new[] { top, bottom, ui.uIEnterSettingsWindow };

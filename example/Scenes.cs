@@ -3,12 +3,9 @@
 // machine copies; their buttons are wired on every copy by Wiring.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using CymeRo;
-using CymeRo.Menu;
 using CymeRo.System;
-using CymeRo.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
