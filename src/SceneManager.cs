@@ -83,9 +83,19 @@ namespace CymeRo
         
         private void Start()
         {
-            gameManager.thisUser.SelectRaceEvent += SetupSelectRace;
-            gameManager.thisUser.OnChasngeGraphicsEvent += ChangeGraphicsSetting;
-            ChangeGraphicsSetting(gameManager.thisUser.GetGraphicsValue());
+            gameManager.OnChgangeCurrentUserEvent += ChangeUser;
+            ChangeUser(gameManager.thisUser);
+        }
+
+        /// <summary>
+        /// Следить за настройками текущего пользователя
+        /// </summary>
+        private void ChangeUser(User curUser)
+        {
+            // Each user signed in after a logout is followed too, as MainMenu and UIManager do.
+            curUser.SelectRaceEvent += SetupSelectRace;
+            curUser.OnChasngeGraphicsEvent += ChangeGraphicsSetting;
+            ChangeGraphicsSetting(curUser.GetGraphicsValue());
         }
 
         private void SetupSelectRace(int numberRace)
