@@ -105,17 +105,15 @@ namespace Example
         static void On(GameObject button, Action<GameObject> onClick)
         {
             string path = PathOf(button, out GameObject root);
-            wires[root.GetComponent<Wiring>().key].Add(new KeyValuePair<string, Action<GameObject>>(path, onClick));
+            Wiring.wires[root.GetComponent<Wiring>().key].Add(new KeyValuePair<string, Action<GameObject>>(path, onClick));
         }
-
-        static Dictionary<string, List<KeyValuePair<string, Action<GameObject>>>> wires => Wiring.wires;
 
         /// <summary>A root whose buttons are wired; a prefab when asked, else an inactive scene object.</summary>
         static GameObject Root(string name, bool prefab)
         {
             GameObject obj = Child(null, name, false);
             obj.AddComponent<Wiring>().key = name;
-            wires[name] = new List<KeyValuePair<string, Action<GameObject>>>();
+            Wiring.wires[name] = new List<KeyValuePair<string, Action<GameObject>>>();
             return prefab ? obj.AsPrefab() : obj;
         }
 
