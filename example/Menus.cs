@@ -14,7 +14,7 @@ namespace Example
 {
     public static partial class Scenes
     {
-        static void BuildMain(string url, string gameVersion)
+        static void BuildMain(string url, string gameVersion, string nicknamesFile)
         {
             GameObject managerObject = Child(null, "GameManager", false);
             GameManager manager = managerObject.AddComponent<GameManager>();
@@ -45,6 +45,7 @@ namespace Example
             XsollaLogin login = loginObject.AddComponent<XsollaLogin>();
             login.messageText = Text(loginObject.transform, "message");
             login.menuStateMachine = machine;
+            login.nicknamesFile = nicknamesFile;
             login.onNickname.AddListener(manager.SetUserName);
             login.onUserData.AddListener(manager.SortDataXsollaAuth);
             Child(null, "DemoController");

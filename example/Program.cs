@@ -13,10 +13,10 @@ namespace Example
         {
             string url = Option(args, "--db", null);
             string version = Option(args, "--version", Scenes.version);
+            string data = Option(args, "--data", Path.Combine(Path.GetTempPath(), "cymero-db.json"));
             DatabaseServer server = null;
             if (url == null)
             {
-                string data = Option(args, "--data", Path.Combine(Path.GetTempPath(), "cymero-db.json"));
                 int port = int.Parse(Option(args, "--port", DatabaseServer.FreePort().ToString()));
                 server = new DatabaseServer(port, data, Path.Combine(AppContext.BaseDirectory, "StartDatabase.json"));
                 server.Start();
@@ -24,7 +24,8 @@ namespace Example
                 Console.WriteLine("Database: " + url + " (" + data + ")");
             }
 
-            Commands commands = Scenes.StartGame(url, version);
+            // The sign-in stand-in keeps its nicknames beside the data file, as the account server would.
+            Commands commands = Scenes.StartGame(url, version, Path.ChangeExtension(data, ".nicknames.json"));
             string line;
             while (!Application.quitRequested && (line = Console.ReadLine()) != null)
             {

@@ -45,12 +45,12 @@ namespace Example
         static XsollaLogin Login => GameObject.Find("XsollaLogin").GetComponent<XsollaLogin>();
 
         /// <summary>Registers both scenes, loads scene 0 and gives the typed commands.</summary>
-        public static Commands StartGame(string url, string gameVersion)
+        public static Commands StartGame(string url, string gameVersion, string nicknamesFile)
         {
             Host.Reset();
             Wiring.wires.Clear();
             UnityEngine.SceneManagement.SceneManager.builders[0] = BuildBoot;
-            UnityEngine.SceneManagement.SceneManager.builders[1] = () => BuildMain(url, gameVersion);
+            UnityEngine.SceneManagement.SceneManager.builders[1] = () => BuildMain(url, gameVersion, nicknamesFile);
             UnityEngine.SceneManagement.SceneManager.LoadScene(0);
             return new Commands();
         }

@@ -2,8 +2,10 @@
 // server and no stored passwords; the sign-in answers from the username alone.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Security.Cryptography;
 using System.Text;
+using Newtonsoft.Json;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -60,21 +62,15 @@ namespace Xsolla.Login
     /// <summary>Sign-in stand-in: the same 36-character id for the same username every time.</summary>
     public class XsollaLogin : MonoBehaviour
     {
-        public TMP_InputField usernameField;
-        public TMP_InputField passwordField;
         public TMP_Text messageText;
         public MenuStateMachine menuStateMachine;
         public UnityEvent<string> onNickname = new UnityEvent<string>();
         public UnityEvent<string> onUserData = new UnityEvent<string>();
 
-        readonly Dictionary<string, string> nicknames = new Dictionary<string, string>();
+        /// <summary>The account server's nicknames, kept in this file (username to nickname).</summary>
+        public string nicknamesFile;
         string username;
         GameObject profileShown;
-
-        public void SignIn()
-        {
-            SignIn(usernameField.text, passwordField.text);
-        }
 
         public void SignIn(string name, string password)
         {
@@ -103,14 +99,23 @@ namespace Xsolla.Login
             }
         }
 
+        Dictionary<string, string> Nicknames()
+        {
+            return File.Exists(nicknamesFile)
+                ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(nicknamesFile))
+                : new Dictionary<string, string>();
+        }
+
         string Nickname()
         {
-            return nicknames.TryGetValue(username, out string nick) ? nick : username;
+            return Nicknames().TryGetValue(username, out string nick) ? nick : username;
         }
 
         public void SetNickname(string nickname)
         {
+            Dictionary<string, string> nicknames = Nicknames();
             nicknames[username] = nickname;
+            File.WriteAllText(nicknamesFile, JsonConvert.SerializeObject(nicknames));
             onNickname.Invoke(nickname);
         }
 

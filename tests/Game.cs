@@ -34,7 +34,7 @@ namespace Tests
         }
 
         /// <summary>Starts the game anew (scene 0) on the same database.</summary>
-        public void Restart(string version = Scenes.version) => commands = Scenes.StartGame(server.Url, version);
+        public void Restart(string version = Scenes.version) => commands = Scenes.StartGame(server.Url, version, Path.ChangeExtension(data, ".nicknames.json"));
 
         /// <summary>Runs typed lines and gives back what they print.</summary>
         public string Run(params string[] lines) => string.Concat(lines.Select(commands.Run));
@@ -86,6 +86,7 @@ namespace Tests
             global::System.Console.SetOut(stdout);
             server.Stop();
             File.Delete(data);
+            File.Delete(Path.ChangeExtension(data, ".nicknames.json"));
         }
     }
 }

@@ -91,6 +91,11 @@ namespace Tests
             Assert.Contains("button buttons/play", screen);
             game.Run("click logout", "click logoutWindow/yes", "wait 0.5");
             Assert.Equal("Bob1", (string)game.Db("Users/0")["userName"]);
+
+            // The account keeps its nickname across restarts.
+            game.Restart();
+            game.SignIn("Alice");
+            Assert.Contains("text usernameText: Bob1", game.Show());
         }
 
         [Fact]
@@ -321,6 +326,16 @@ namespace Tests
             game.Run("click english", "click exit", "click exitGameWindow/yes", "wait 1");
             Assert.True(Application.quitRequested);
             Assert.Equal(0, (int)game.Db("Users/0")["language"]);
+
+            // The test account is logged out a second after its menu is ready, as the logout
+            // window's yes does, so the next account finds its own record.
+            game.Restart();
+            game.SignIn("testeGamer");
+            Assert.Contains("menu: Authorization", game.Show());
+            game.SignIn("Zed");
+            game.Run("click logout", "click logoutWindow/yes", "wait 0.5");
+            Assert.Equal("testeGamer", (string)game.Db("Users/1")["userName"]);
+            Assert.Equal("Zed", (string)game.Db("Users/2")["userName"]);
 
             game.Restart();
             game.Run("wait 1", "click resetPassword");

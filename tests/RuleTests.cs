@@ -73,37 +73,24 @@ namespace Tests
             Assert.Equal(taken, stats.GetBonusCount(value));
         }
 
-        [Theory]
-        [InlineData(new[] { 2, 0, 4 }, new[] { 0, 4, 2, 0, 4, 2 })]
-        [InlineData(new[] { 3 }, new[] { 3, 3, 3 })]
-        public void AIPurchase_BuysEachProcedureEntryInTurnAndWraps(int[] procedure, int[] bought)
+        [Fact]
+        public void AIPurchase_BuysEachProcedureEntryInTurnWhenItHasItsPrice()
         {
-            Host.Reset();
-            UnitRace race = new UnitRace { raceBace = new UnitType(), unitTypes = new List<UnitType>() };
-            for (int i = 0; i < 5; i++)
-                race.unitTypes.Add(new UnitType { priceGold = 10 + i, timePurchase = 100f });
-            GameObject obj = new GameObject("Base");
-            Unit building = obj.AddComponent<Unit>();
-            building.iAmBuilding = true;
-            building.unitRaces = new List<UnitRace> { race };
-            Base curBase = obj.AddComponent<Base>();
-            curBase.thisBase = building;
-            curBase.aI = true;
-            curBase.curLvlBase = 3;
-            curBase.unitMaxCount = 10;
-            curBase.gold = 1000;
-            curBase.curAIBehavior = new AIBehavior { procedurePurchasingUnits = procedure.ToList() };
-
-            // Frames shorter than a fixed step: Update buys, nothing is built; the queue is
-            // cancelled (refunded) so the next frame buys again.
-            List<int> types = new List<int>();
-            for (int i = 0; i < bought.Length; i++)
+            using Game game = new Game();
+            game.SignIn("Alice");
+            game.Run("click play", "wait 0.5", "click upgrade");
+            List<int> procedure = game.EnemyBase.curAIBehavior.procedurePurchasingUnits;
+            HashSet<Unit> seen = new HashSet<Unit>();
+            List<int> spawned = new List<int>();
+            for (int i = 0; i < 150 * 60 && spawned.Count < 8 && !game.Scene.endGame; i++)
             {
-                Host.RunFrame(0.001f);
-                types.Add(1000 - curBase.gold - 10);
-                curBase.CancelQueueUnits();
+                game.Frame();
+                foreach (GameObject obj in Host.sceneObjects)
+                    if (obj.GetComponent<Unit>() is Unit unit && unit.myBase == game.EnemyBase && !unit.iAmBuilding && seen.Add(unit))
+                        spawned.Add(unit.numberUnitType);
             }
-            Assert.Equal(bought, types);
+            // The index moves before each purchase, so the first unit is the procedure's second.
+            Assert.Equal(Enumerable.Range(1, 8).Select(k => procedure[k % procedure.Count]), spawned);
         }
 
         [Theory]
@@ -236,12 +223,21 @@ namespace Tests
         }
 
         [Fact]
-        public void DemoUser_ProgressIsNotSaved()
+        public void DemoUser_ProgressIsNotSavedAndItsLogoutLeavesTheNextAccountItsOwnRecord()
         {
             using Game game = new Game();
+            game.SignIn("Alice");
+            game.Run("click russian", "click logout", "click logoutWindow/yes", "wait 0.5");
             game.Run("wait 1", "click demo", "wait 2", "click play", "wait 0.5");
             Assert.Equal(9, game.User.GetSupply());
-            Assert.Equal(10, (int)game.Db("Users/0")["supply"]);
+            Assert.Equal(10, (int)game.Db("Users/1")["supply"]);
+            game.PlayToEnd();
+            game.Run("click mainMenuButton", "wait 0.5", "click logout", "click logoutWindow/yes", "wait 0.5");
+            Assert.Equal(10, (int)game.Db("Users/1")["supply"]);
+
+            game.SignIn("Alice");
+            Assert.Equal("0", game.User.GetUserID());
+            Assert.Contains("text buttons/play/label: Играть", game.Show());
         }
 
         [Fact]
@@ -262,8 +258,15 @@ namespace Tests
             using Game game = new Game();
             game.SignIn("Alice");
             game.User.GetLevelRace(0).GetLevelCurrentUnit(0).AddExperienceUnit(250, true);
-            game.Run("click units/unit0", "wait 0.1", "click learn1", "wait 0.1", "click play", "wait 0.5");
+            game.User.GetLevelRace(0).GetLevelCurrentUnit(2).AddExperienceUnit(250 * (1 + 2 + 3 + 4), true);
+            game.Run("click units/unit0", "wait 0.1", "click learn1", "wait 0.1", "click close");
+            // The knight's own abilities hold other numbers than the footman's price bonus.
+            game.Run("click units/unit2", "wait 0.1", "click learn0", "wait 0.1", "click learn0", "wait 0.1",
+                "click units/unit2", "wait 0.1");
+            Assert.Contains("text panelStats/goldCount: 60", game.Show());
+            game.Run("click close", "click play", "wait 0.5");
             Assert.Contains("text bottom/buyUnit0/textPriceGold: 25", game.Show());
+            Assert.Contains("text bottom/buyUnit2/textPriceGold: 60", game.Show());
             game.Run("click buyUnit0", "wait 0.1");
             Assert.Contains("text top/textGold: 75", game.Show());
         }

@@ -213,6 +213,7 @@ namespace CymeRo.Menu
 
         void OnLogoutDemo()
         {
+            logoutButton.OnSaveUser(false);
             logoutButton.simpleButton.onClick.Invoke();
         }
 

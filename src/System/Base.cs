@@ -253,10 +253,10 @@ namespace CymeRo.System
             {
                 // The AI buys only when the queue is empty, so it holds at most one purchase at a
                 // time.
-                if (unitGroup.Count < unitMaxCount && queuePurchasesList.Count == 0 && gold >= curAIBehavior.procedurePurchasingUnits[curNumPurchasingUnits])
+                if (unitGroup.Count < unitMaxCount && queuePurchasesList.Count == 0 && gold >= thisBase.unitRaces[thisBase.numberUnitRace].unitTypes[curAIBehavior.procedurePurchasingUnits[(curNumPurchasingUnits + 1) % curAIBehavior.procedurePurchasingUnits.Count]].priceGold)
                 {
-                    // The index advances before buying. The entry bought is the one after the
-                    // entry compared with gold, and the index returns to 0 when it passes the
+                    // The index advances before buying, so gold is compared with the price of the
+                    // next entry, the one bought, and the index returns to 0 when it passes the
                     // last position, so every entry is bought in turn.
                     curNumPurchasingUnits++;
                     if (curNumPurchasingUnits == curAIBehavior.procedurePurchasingUnits.Count)

@@ -46,13 +46,15 @@ namespace CymeRo.UI
 
         public void OnSaveUser(bool exitGame)
         {
-            // Demo users are never saved; their data is cleared instead.
+            // Demo users are never saved (SaveUserDB skips them); their data is cleared instead,
+            // and the user is reset for the next sign-in as for everyone else.
             if(!gameManager.demoUser)
             {
                 gameManager.SaveUser(true);
             }
             else
             {
+                gameManager.SaveUser(true);
                 gameManager.ClearDemoUser();
             }
 

@@ -45,7 +45,14 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        public float fillAmount = 1f;
+        float fill = 1f;
+
+        /// <summary>Kept within 0..1, as Unity does.</summary>
+        public float fillAmount
+        {
+            get { return fill; }
+            set { fill = Mathf.Clamp01(value); }
+        }
     }
 
     public class Selectable : MonoBehaviour { }
