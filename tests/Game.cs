@@ -64,7 +64,7 @@ namespace Tests
         {
             if (upgrade)
                 Run("click upgrade");
-            int second = Mathf.RoundToInt(1f / Commands.frame);
+            int second = (int)global::System.Math.Round(1f / Commands.frame);
             for (int i = 0; i < 900 * second && !Scene.endGame; i++)
             {
                 if (i % second == 0)

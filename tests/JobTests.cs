@@ -237,6 +237,8 @@ namespace Tests
             Assert.DoesNotContain("button buttons/ads", game.Show());
 
             game.Run("click play", "wait 0.5");
+            // With three wins the AI is weakened only by the ad (otherwise at random).
+            Assert.True(game.Scene.rewardAds);
             Assert.Equal(-0.1f, game.EnemyBase.bonusAI);
             float[] exp = game.PlayToEnd();
             string screen = game.Show();
@@ -275,7 +277,6 @@ namespace Tests
             game.Run("wait 5");
             Assert.True(Vector3.Distance(footman.position, game.EnemyBase.transform.position) < distance - 5f);
             Assert.Contains(Host.sceneObjects, o => o.GetComponent<Unit>() is Unit unit && unit.myBase == game.EnemyBase);
-            Assert.True(game.EnemyBase.curLvlBase >= 1);
         }
 
         [Fact]

@@ -131,34 +131,52 @@ namespace CymeRo.DB
         /// <summary>
         /// Проверка, что запись принадлежит пользователю Xsolla
         /// </summary>
-        public bool CheckUser(string curXsollaId) => xsollaId == curXsollaId;
+        public bool CheckUser(string curXsollaId)
+        {
+            return xsollaId == curXsollaId;
+        }
         #endregion
 
         #region Данные
         /// <summary>
         /// Получить идентификатор пользователя
         /// </summary>
-        public string GetUserID() => userID;
+        public string GetUserID()
+        {
+            return userID;
+        }
 
         /// <summary>
         /// Получить идентификатор Xsolla
         /// </summary>
-        public string GetXsollaId() => xsollaId;
+        public string GetXsollaId()
+        {
+            return xsollaId;
+        }
 
         /// <summary>
         /// Получить имя пользователя
         /// </summary>
-        public string GetUserName() => userName;
+        public string GetUserName()
+        {
+            return userName;
+        }
 
         /// <summary>
         /// Задать новое имя пользователя
         /// </summary>
-        public void NewUserName(string newName) => userName = newName;
+        public void NewUserName(string newName)
+        {
+            userName = newName;
+        }
 
         /// <summary>
         /// Получить номер языка
         /// </summary>
-        public int GetLanguage() => language;
+        public int GetLanguage()
+        {
+            return language;
+        }
 
         /// <summary>
         /// Задать язык
@@ -172,7 +190,10 @@ namespace CymeRo.DB
         /// <summary>
         /// Получить выбранную расу
         /// </summary>
-        public int GetSelectRace() => selectRace;
+        public int GetSelectRace()
+        {
+            return selectRace;
+        }
 
         /// <summary>
         /// Выбор расы
@@ -186,12 +207,18 @@ namespace CymeRo.DB
         /// <summary>
         /// Получить кол-во битв
         /// </summary>
-        public int GetBattleCount() => battleCount;
+        public int GetBattleCount()
+        {
+            return battleCount;
+        }
 
         /// <summary>
         /// Получить кол-во побед
         /// </summary>
-        public int GetBattleWinCount() => battleWinCount;
+        public int GetBattleWinCount()
+        {
+            return battleWinCount;
+        }
 
         /// <summary>
         /// Засчитать битву
@@ -206,7 +233,10 @@ namespace CymeRo.DB
         /// <summary>
         /// Получить запас
         /// </summary>
-        public int GetSupply() => supply;
+        public int GetSupply()
+        {
+            return supply;
+        }
 
         /// <summary>
         /// Потратить единицу запаса (не ниже 0)
@@ -222,7 +252,10 @@ namespace CymeRo.DB
         /// <summary>
         /// Получить уровень графики
         /// </summary>
-        public int GetGraphicsValue() => graphicsValue;
+        public int GetGraphicsValue()
+        {
+            return graphicsValue;
+        }
 
         /// <summary>
         /// Задать уровень графики
@@ -236,39 +269,60 @@ namespace CymeRo.DB
         /// <summary>
         /// Получить громкость игры
         /// </summary>
-        public float GetVolumeGameValue() => volumeGameValue;
+        public float GetVolumeGameValue()
+        {
+            return volumeGameValue;
+        }
 
         /// <summary>
         /// Задать громкость игры
         /// </summary>
-        public void SetVolumeGameValue(float newVolume) => volumeGameValue = newVolume;
+        public void SetVolumeGameValue(float newVolume)
+        {
+            volumeGameValue = newVolume;
+        }
 
         /// <summary>
         /// Получить чувствительность камеры
         /// </summary>
-        public Vector2 GetCameraSensitivity() => cameraSensitivity;
+        public Vector2 GetCameraSensitivity()
+        {
+            return cameraSensitivity;
+        }
 
         /// <summary>
         /// Задать чувствительность камеры
         /// </summary>
-        public void SetCameraSensitivity(Vector2 newSensitivity) => cameraSensitivity = newSensitivity;
+        public void SetCameraSensitivity(Vector2 newSensitivity)
+        {
+            cameraSensitivity = newSensitivity;
+        }
 
         /// <summary>
         /// Получить прокрутку камеры
         /// </summary>
-        public float GetCameraScroll() => cameraScroll;
+        public float GetCameraScroll()
+        {
+            return cameraScroll;
+        }
 
         /// <summary>
         /// Задать прокрутку камеры
         /// </summary>
-        public void SetCameraScroll(float newScroll) => cameraScroll = newScroll;
+        public void SetCameraScroll(float newScroll)
+        {
+            cameraScroll = newScroll;
+        }
         #endregion
 
         #region Уровни
         /// <summary>
         /// Получить уровни расы
         /// </summary>
-        public User_LevelUnitRace GetLevelRace(int numberRace) => levelRaces[numberRace];
+        public User_LevelUnitRace GetLevelRace(int numberRace)
+        {
+            return levelRaces[numberRace];
+        }
 
         /// <summary>
         /// Новые уровни четырёх рас
@@ -304,12 +358,18 @@ namespace CymeRo.DB
         /// <summary>
         /// Получить уровень базы
         /// </summary>
-        public User_LevelUnitType GetBaseLevel() => baseLevel;
+        public User_LevelUnitType GetBaseLevel()
+        {
+            return baseLevel;
+        }
 
         /// <summary>
         /// Получить уровень типа юнита
         /// </summary>
-        public User_LevelUnitType GetLevelCurrentUnit(int numberUnitType) => unitLevels[numberUnitType];
+        public User_LevelUnitType GetLevelCurrentUnit(int numberUnitType)
+        {
+            return unitLevels[numberUnitType];
+        }
     }
 
     /// <summary>
@@ -341,7 +401,10 @@ namespace CymeRo.DB
         /// <summary>
         /// Получить опыт на текущем уровне
         /// </summary>
-        public int GetExperience() => experience;
+        public int GetExperience()
+        {
+            return experience;
+        }
 
         /// <summary>
         /// Добавить опыт (юниту или базе)
@@ -372,12 +435,18 @@ namespace CymeRo.DB
         /// <summary>
         /// Опыт юнита до следующего уровня
         /// </summary>
-        public int GetRequiredToNextLevelelUnit(int curLevel) => 250 * curLevel;
+        public int GetRequiredToNextLevelelUnit(int curLevel)
+        {
+            return 250 * curLevel;
+        }
 
         /// <summary>
         /// Опыт базы до следующего уровня
         /// </summary>
-        public int GetRequiredToNextLevelelBase(int curLevel) => 1000 * curLevel;
+        public int GetRequiredToNextLevelelBase(int curLevel)
+        {
+            return 1000 * curLevel;
+        }
 
         /// <summary>
         /// Изучить способность в следующий открытый слот
@@ -391,11 +460,17 @@ namespace CymeRo.DB
         /// <summary>
         /// Получить слоты способностей (0 - пустой)
         /// </summary>
-        public int[] GetNumbersAbility() => abilities;
+        public int[] GetNumbersAbility()
+        {
+            return abilities;
+        }
 
         /// <summary>
         /// Получить номер способности, если она изучена, иначе 0
         /// </summary>
-        public int GetNumberAbility(int index) => abilities.Contains(index) ? index : 0;
+        public int GetNumberAbility(int index)
+        {
+            return abilities.Contains(index) ? index : 0;
+        }
     }
 }

@@ -28,12 +28,9 @@ public class Object
 
     public static bool operator !=(Object a, Object b) => !(a == b);
     public static implicit operator bool(Object obj) => obj is not null && obj.Alive;
-    public override string ToString() => this ? name + " (" + GetType().FullName + ")" : "null";
 
     public static T Instantiate<T>(T original) where T : Object => (T)Host.Clone(original, null);
     public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Host.Clone(original, parent);
-    public static Object Instantiate(Object original) => Host.Clone(original, null);
-    public static Object Instantiate(Object original, Transform parent) => Host.Clone(original, parent);
 
     /// <summary>At the end of the frame, after t seconds of scaled time.</summary>
     public static void Destroy(Object obj, float t = 0f) => Host.destroys.Add((obj, Host.now + t));
@@ -136,10 +133,8 @@ public class Component : Object
     public GameObject gameObject { get; internal set; }
     public Transform transform => gameObject.transform;
     internal override bool Alive => !destroyed && gameObject is not null;
-    public override string name { get => gameObject.name; set => gameObject.name = value; }
 
     public T GetComponent<T>() => gameObject.GetComponent<T>();
-    public T[] GetComponents<T>() => gameObject.GetComponents<T>();
     public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
     public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
 }
@@ -164,8 +159,6 @@ public class MonoBehaviour : Behaviour
             Host.invokes.Add((this, method, Host.now + time));
     }
 
-    public void CancelInvoke() => Host.invokes.RemoveAll(d => ReferenceEquals(d.owner, this));
-    public void CancelInvoke(string methodName) => Host.invokes.RemoveAll(d => ReferenceEquals(d.owner, this) && d.method.Name == methodName);
     public Coroutine StartCoroutine(IEnumerator routine) => Host.StartRoutine(this, routine);
 }
 
@@ -179,14 +172,11 @@ public class Transform : Component
 
     internal Transform() { }
 
-    public Transform parent { get => parentT; set => SetParent(value); }
+    public Transform parent => parentT;
     public Transform root => parentT is null ? this : parentT.root;
-    public int childCount => children.Count;
     public Transform GetChild(int index) => children[index];
 
     public Transform Find(string n) => children.FirstOrDefault(c => c.gameObject.name == n);
-
-    public void SetParent(Transform p) => SetParent(p, true);
 
     public void SetParent(Transform p, bool worldPositionStays)
     {
@@ -220,7 +210,7 @@ public class Transform : Component
         set => localRotation = parentT is null ? value : Quaternion.Inverse(parentT.rotation) * value;
     }
 
-    public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+    public Vector3 eulerAngles => rotation.eulerAngles;
     public Vector3 forward => rotation * Vector3.forward;
     public void LookAt(Transform target) => LookAt(target.position);
 
@@ -230,11 +220,6 @@ public class Transform : Component
         if (direction.sqrMagnitude > 1e-10f)
             rotation = Quaternion.LookRotation(direction);
     }
-
-    /// <summary>Moves along the object's own axes, as Unity's default Space.Self.</summary>
-    public void Translate(Vector3 translation) => position += rotation * translation;
-    public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
-    public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle));
 }
 
 public class Camera : Behaviour { }
@@ -256,7 +241,6 @@ public abstract class Collider : Component
 public class SphereCollider : Collider
 {
     public float radius = 0.5f;
-    public Vector3 center;
     internal List<Collider> inside = new(), spare = new();
     internal int step;
 }

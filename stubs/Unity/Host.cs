@@ -26,7 +26,6 @@ public static class Host
     {
         internal MonoBehaviour owner;
         internal IEnumerator body;
-        internal double until;
         internal int frame;
     }
 
@@ -55,10 +54,8 @@ public static class Host
         frame++;
         AdvanceLoads();
         float scaled = seconds * Time.timeScale;
-        Time.unscaledDeltaTime = seconds;
         Time.deltaTime = scaled;
         now += scaled;
-        Time.time = (float)now;
         Pass(null);
         for (fixedTime += scaled; fixedTime >= Time.fixedDeltaTime - 1e-6; fixedTime -= Time.fixedDeltaTime)
         {
@@ -72,7 +69,7 @@ public static class Host
         Time.deltaTime = scaled;
         Pass(h => h.update);
         foreach (Routine r in routines.ToArray())
-            if (!r.owner || !r.owner.gameObject.activeInHierarchy || r.frame != frame && now >= r.until - 1e-9 && !Step(r))
+            if (!r.owner || !r.owner.gameObject.activeInHierarchy || r.frame != frame && !Step(r))
                 routines.Remove(r);
         foreach (var d in invokes.ToArray())
             if (d.at <= now + 1e-9 && invokes.Remove(d) && d.owner)
@@ -98,7 +95,7 @@ public static class Host
         loads.Clear();
         SceneManager.builders.Clear();
         now = fixedTime = frame = 0;
-        Time.time = Time.deltaTime = Time.unscaledDeltaTime = 0f;
+        Time.deltaTime = 0f;
         (Time.timeScale, Time.fixedDeltaTime) = (1f, 0.02f);
         (Application.quitRequested, QualitySettings.level) = (false, 0);
         Mouse.current.delta.value = Mouse.current.scroll.value = Vector2.zero;
@@ -264,7 +261,6 @@ public static class Host
                 return false;
         }
         catch (Exception e) { Console.WriteLine(e); return false; }
-        r.until = r.body.Current is WaitForSeconds wait ? now + wait.seconds : 0;
         return true;
     }
 

@@ -16,13 +16,6 @@ public struct Vector2
     }
 
     public static Vector2 zero => new Vector2(0f, 0f);
-    public static Vector2 one => new Vector2(1f, 1f);
-    public float magnitude => MathF.Sqrt(x * x + y * y);
-    public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
-    public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-    public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-    public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
-    public override string ToString() => FormattableString.Invariant($"({x:F2}, {y:F2})");
 }
 
 [Serializable]
@@ -38,30 +31,18 @@ public struct Vector3
     }
 
     public static Vector3 zero => new Vector3(0f, 0f, 0f);
-    public static Vector3 one => new Vector3(1f, 1f, 1f);
-    public static Vector3 up => new Vector3(0f, 1f, 0f);
     public static Vector3 forward => new Vector3(0f, 0f, 1f);
-    public static Vector3 right => new Vector3(1f, 0f, 0f);
     public float sqrMagnitude => x * x + y * y + z * z;
     public float magnitude => MathF.Sqrt(sqrMagnitude);
     public Vector3 normalized => magnitude > 1e-5f ? this / magnitude : zero;
 
     public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-    public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
     public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
-
-    public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-    {
-        Vector3 offset = target - current;
-        float distance = offset.magnitude;
-        return distance <= maxDistanceDelta || distance == 0f ? target : current + offset / distance * maxDistanceDelta;
-    }
 
     public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
     public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
     public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
     public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-    public static Vector3 operator *(float d, Vector3 a) => a * d;
     public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
     public override string ToString() => FormattableString.Invariant($"({x:F2}, {y:F2}, {z:F2})");
 }
@@ -102,7 +83,6 @@ public struct Quaternion
                 : new Vector3(r12 < 0f ? MathF.PI / 2f : -MathF.PI / 2f, MathF.Atan2(-2f * (x * z - w * y), 1f - 2f * (y * y + z * z)), 0f);
             return new Vector3(Wrap(e.x), Wrap(e.y), Wrap(e.z));
         }
-        set => this = Euler(value);
     }
 
     static float Wrap(float radians)
@@ -149,8 +129,6 @@ public struct Color
     public static Color black => new Color(0f, 0f, 0f);
     public static Color white => new Color(1f, 1f, 1f);
     public static Color red => new Color(1f, 0f, 0f);
-    public static Color green => new Color(0f, 1f, 0f);
-    public static Color clear => new Color(0f, 0f, 0f, 0f);
 }
 
 public static class Mathf
@@ -159,23 +137,17 @@ public static class Mathf
     public const float Deg2Rad = PI / 180f;
     public const float Rad2Deg = 180f / PI;
 
-    public static float Abs(float f) => Math.Abs(f);
     public static float Min(float a, float b) => a < b ? a : b;
     public static int Min(int a, int b) => a < b ? a : b;
-    public static float Max(float a, float b) => a > b ? a : b;
     public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
     public static float Clamp01(float value) => Clamp(value, 0f, 1f);
-    public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
     public static int FloorToInt(float f) => (int)Math.Floor(f);
-    public static int RoundToInt(float f) => (int)Math.Round(f);
 }
 
 public static class Random
 {
     static readonly System.Random random = new();
 
-    /// <summary>The int overload excludes its maximum, the float one includes it.</summary>
+    /// <summary>Excludes its maximum, as Unity's int overload does.</summary>
     public static int Range(int minInclusive, int maxExclusive) => minInclusive >= maxExclusive ? minInclusive : random.Next(minInclusive, maxExclusive);
-
-    public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)random.NextDouble() * (maxInclusive - minInclusive);
 }

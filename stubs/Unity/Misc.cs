@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's small services (UnityEngine): time, logging, application,
-// cursor, quality settings, inspector attributes, coroutine yields and JsonUtility (by Unity's
+// cursor, quality settings, inspector attributes, coroutines and JsonUtility (by Unity's
 // serialization rules, through Newtonsoft.Json).
 using System;
 using System.Collections.Generic;
@@ -12,9 +12,7 @@ namespace UnityEngine;
 
 public static class Time
 {
-    public static float time { get; internal set; }
     public static float deltaTime { get; internal set; }
-    public static float unscaledDeltaTime { get; internal set; }
     public static float fixedDeltaTime { get; set; } = 0.02f;
     public static float timeScale { get; set; } = 1f;
 }
@@ -22,7 +20,6 @@ public static class Time
 public static class Debug
 {
     public static void Log(object message) => Console.WriteLine(message ?? "Null");
-    public static void LogWarning(object message) => Console.WriteLine(message ?? "Null");
     public static void LogError(object message) => Console.WriteLine(message ?? "Null");
 }
 
@@ -38,8 +35,7 @@ public static class Application
 public enum CursorLockMode
 {
     None,
-    Locked,
-    Confined
+    Locked
 }
 
 public static class Cursor
@@ -53,7 +49,6 @@ public static class QualitySettings
     internal static int level;
 
     public static void SetQualityLevel(int index) => level = index;
-    public static void SetQualityLevel(int index, bool applyExpensiveChanges) => level = index;
     public static int GetQualityLevel() => level;
 }
 
@@ -63,23 +58,12 @@ public class HideInInspector : Attribute { }
 public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
 public class HeaderAttribute : Attribute { public HeaderAttribute(string text) { } }
 
-public class SpaceAttribute : Attribute
-{
-    public SpaceAttribute() { }
-    public SpaceAttribute(float height) { }
-}
+public class SpaceAttribute : Attribute { }
 
 public class AddComponentMenu : Attribute { public AddComponentMenu(string itemName) { } }
 #endregion
 
 #region Coroutines and loading
-public class WaitForSeconds
-{
-    internal readonly float seconds;
-
-    public WaitForSeconds(float seconds) => this.seconds = seconds;
-}
-
 public sealed class Coroutine { }
 
 public class AsyncOperation

@@ -14,16 +14,12 @@ namespace UnityEngine.AI
         Vector3 goal;
         bool hasGoal;
 
-        public Vector3 destination { get => goal; set => SetDestination(value); }
-
         public bool SetDestination(Vector3 target)
         {
             goal = target;
             hasGoal = true;
             return true;
         }
-
-        public float remainingDistance => hasGoal ? Flat(goal - transform.position).magnitude : 0f;
 
         static Vector3 Flat(Vector3 v) => new Vector3(v.x, 0f, v.z);
 

@@ -19,8 +19,6 @@ namespace UnityEngine.Events
         protected readonly List<TCall> calls = new();
 
         public void AddListener(TCall call) => calls.Add(call);
-        public void RemoveListener(TCall call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
     }
 
     [Serializable]
