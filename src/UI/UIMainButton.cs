@@ -46,15 +46,11 @@ namespace CymeRo.UI
 
         public void OnSaveUser(bool exitGame)
         {
-            // Demo users are never saved (SaveUserDB skips them); their data is cleared instead,
-            // and the user is reset for the next sign-in as for everyone else.
-            if(!gameManager.demoUser)
+            // Every user is saved and reset for the next sign-in; demo users are never written
+            // (SaveUserDB skips them), and their flag is cleared afterwards.
+            gameManager.SaveUser(true);
+            if(gameManager.demoUser)
             {
-                gameManager.SaveUser(true);
-            }
-            else
-            {
-                gameManager.SaveUser(true);
                 gameManager.ClearDemoUser();
             }
 
