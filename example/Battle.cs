@@ -129,9 +129,11 @@ namespace Example
                 curBase.spawnUnitPoint = Child(baseObject.transform, "spawnPoint").transform;
                 curBase.spawnUnitPoint.localPosition = new Vector3(0f, 0f, i == 0 ? 8f : -8f);
                 curBase.unitObject = unitPrefab;
-                // The scene holds each base at level 1, so its look is built when the scene loads.
+                // The scene holds each base at level 1 (its income and unit cap); each battle's
+                // free first upgrade builds its look.
                 curBase.curLvlBase = 1;
                 curBase.realLvlBase = 1;
+                curBase.unitMaxCount = 10;
                 curBase.aIComplexity = AIComplexity.normal;
                 curBase.aIBehaviors = data.aIBehaviors;
                 scene.bases.Add(curBase);

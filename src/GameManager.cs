@@ -62,13 +62,12 @@ namespace CymeRo
                     // The ID starts five characters after the first "id". This skips the key and
                     // the three characters that follow it.
                     int indexStart = data.IndexOf(nameID) + 5, _length = data.Length;
-                    int _lengthXsollaId = 29;
-                    // Example: length 100 with "id" at 10 gives indexStart 15 and indexEdn 41. The
-                    // first Remove cuts characters 51 to 91 and the second drops the first 15.
-                    // That leaves 44 characters that begin with the 36-character span from
-                    // indexStart.
-                    int indexEdn = _length - indexStart - (indexStart + _lengthXsollaId);
-                    data = data.Remove(indexStart + 36, indexEdn);
+                    int _lengthXsollaId = 36;
+                    // Example: length 100 with "id" at 10 gives indexStart 15 and indexEdn 49. The
+                    // first Remove cuts characters 51 to 99 and the second drops the first 15.
+                    // That leaves the 36-character id that begins at indexStart.
+                    int indexEdn = _length - (indexStart + _lengthXsollaId);
+                    data = data.Remove(indexStart + _lengthXsollaId, indexEdn);
                     data = data.Remove(0, indexStart);
                     CheckThisUser(data);
                 }

@@ -1,5 +1,6 @@
 // Stand-in for the RestClient package (Proyecto26): real HTTP GET/PUT with JSON by
-// UnityEngine.JsonUtility, answered at once on the caller's thread.
+// UnityEngine.JsonUtility, answered at once on the caller's thread; a failed request or an answer
+// that can't be read goes to Catch.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -14,7 +15,7 @@ namespace Proyecto26
 
         public static RequestResult<T> Get<T>(string url)
         {
-            return new RequestResult<T>(Send(new HttpRequestMessage(HttpMethod.Get, url)));
+            return new RequestResult<T>(Send(new HttpRequestMessage(HttpMethod.Get, url)), url);
         }
 
         public static void Put(string url, object body)
@@ -46,20 +47,40 @@ namespace Proyecto26
         }
     }
 
-    /// <summary>The answer of a request; Then calls back only when it succeeded.</summary>
+    /// <summary>The answer of a request; Then calls back when it succeeded, Catch when it failed.</summary>
     public class RequestResult<T>
     {
-        readonly string body;
+        readonly T value;
+        readonly Exception error;
 
-        public RequestResult(string body)
+        public RequestResult(string body, string url)
         {
-            this.body = body;
+            if (body == null)
+            {
+                error = new HttpRequestException("GET " + url + " failed");
+                return;
+            }
+            try
+            {
+                value = JsonUtility.FromJson<T>(body);
+            }
+            catch (Exception e)
+            {
+                error = e;
+            }
         }
 
-        public void Then(Action<T> callback)
+        public RequestResult<T> Then(Action<T> callback)
         {
-            if (body != null)
-                callback(JsonUtility.FromJson<T>(body));
+            if (error == null)
+                callback(value);
+            return this;
+        }
+
+        public void Catch(Action<Exception> callback)
+        {
+            if (error != null)
+                callback(error);
         }
     }
 }

@@ -1,6 +1,8 @@
 // One test per job of DESIGN.md: the game started through the example, played by typed commands,
 // checked on the screen and in the database.
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using AmbientSounds;
 using CymeRo.DB;
@@ -58,6 +60,14 @@ namespace Tests
             Assert.Contains("text usernameText: Alice", game.Show());
             Assert.Equal("0", game.User.GetUserID());
             Assert.Equal(2, (int)game.Db("GameSettings")["userCount"]);
+
+            // The id is read whole wherever it stands in the account's data.
+            string id = game.Manager.userXsollaId;
+            game.Restart();
+            game.Run("wait 1");
+            game.Manager.SortDataXsollaAuth("{\"username\": \"Alice\", \"id\": \"" + id + "\"}");
+            game.Run("wait 1");
+            Assert.Equal("0", game.User.GetUserID());
         }
 
         [Fact]
@@ -223,7 +233,12 @@ namespace Tests
             Assert.Contains("text rewardPanel/rewardUnitsName0: Пехотинец", screen);
             game.Run("click mainMenuButton", "wait 0.5", "click english", "wait 0.1");
             Assert.Contains("text buttons/play/label: Play", game.Show());
+            // The menus left behind hold no handler of the game manager or the user.
+            Assert.DoesNotContain(Handlers(game.Manager).Concat(Handlers(game.User)), target => target is UnityEngine.Object obj && !obj);
         }
+
+        static IEnumerable<object> Handlers(object source) => source.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+            .Select(field => field.GetValue(source)).OfType<global::System.Delegate>().SelectMany(handler => handler.GetInvocationList()).Select(handler => handler.Target);
 
         [Fact]
         public void Job10_RewardedAd_WeakensAIAndMultipliesExperience()

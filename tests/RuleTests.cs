@@ -3,7 +3,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using CymeRo.DB;
+using CymeRo.Menu;
 using CymeRo.System;
+using Example;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -118,8 +120,19 @@ namespace Tests
         }
 
         [Fact]
-        public void Settings_TypedValueAboveMaximumIsCapped()
+        public void Settings_TypedValueFollowsTheFactorAndAboveMaximumIsCapped()
         {
+            // A panel of factor 10 reads "5" as 0.5 while it is typed.
+            Host.Reset();
+            GameObject panelObject = new GameObject("panel");
+            panelObject.SetActive(false);
+            SettingsPanel panel = Scenes.Fill(panelObject.AddComponent<SettingsPanel>());
+            panel.maxValue = panel.factorValue = 10f;
+            panelObject.SetActive(true);
+            panel.valueText.text = "5";
+            Assert.Equal(0.5f, panel.valueSetting);
+            Assert.Equal(0.5f, panel.slider.value);
+
             using Game game = new Game();
             game.SignIn("Alice");
             game.Run("click buttons/settings", "type volumeGameSetting/valueText 150");
@@ -146,6 +159,9 @@ namespace Tests
             screen = game.Show();
             Assert.Contains("text top/textGold: 100\n", screen);
             Assert.DoesNotContain("buttonBusy", screen);
+            // The cancelled build's time goes with it: a knight takes its own four seconds.
+            game.Run("click buyUnit2", "wait 2");
+            Assert.Contains("text top/textUnitCount: 0/10", game.Show());
         }
 
         [Fact]
@@ -155,16 +171,24 @@ namespace Tests
             game.SignIn("Alice");
             game.Run("click play", "wait 0.5", "click upgrade", "wait 0.1");
             string screen = game.Show();
-            Assert.Contains("text top/textBaseHealth: 2500", screen);
+            // The free first build brings the base to level 1's full health.
+            Assert.Contains("text top/textBaseHealth: 1500", screen);
+            Assert.Equal(1500f, game.PlayerBase.maxHealth);
             Assert.Contains("text bottom/upgrade/textPriceGold: 150", screen);
             Assert.Contains("text bottom/upgrade/textPurchase: 10 s.", screen);
 
+            // A second click while the upgrade runs buys nothing; a cancelled upgrade gives its
+            // gold back and builds nothing.
             game.Run("wait 10.5");
-            int gold = game.PlayerBase.gold;
-            game.Run("click upgrade");
+            int gold = game.PlayerBase.gold = 1000;
+            game.Run("click upgrade", "click upgrade");
             Assert.Equal(gold - 150, game.PlayerBase.gold);
+            game.PlayerBase.CancelQueueBase();
+            Assert.Equal(gold, game.PlayerBase.gold);
+            game.Run("wait 10.5");
             Assert.Equal(1, game.PlayerBase.realLvlBase);
-            game.Run("wait 10");
+
+            game.Run("click upgrade", "wait 10");
             screen = game.Show();
             Assert.Equal(2, game.PlayerBase.realLvlBase);
             Assert.Equal(2500f, game.PlayerBase.maxHealth);
@@ -240,6 +264,8 @@ namespace Tests
             Assert.Contains("text bottom/buyUnit2/textPriceGold: 60", game.Show());
             game.Run("click buyUnit0", "wait 0.1");
             Assert.Contains("text top/textGold: 75", game.Show());
+            game.Run("click cancel", "wait 0.1");
+            Assert.Contains("text top/textGold: 100", game.Show());
         }
 
         [Fact]

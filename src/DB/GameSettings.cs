@@ -74,6 +74,12 @@ namespace CymeRo.DB
                 RestClient.Get<User>(URL_DB + "Users/" + a + ".json").Then(response =>
                 {
                     gameManager.users.Add(response);
+                }).Catch(error =>
+                {
+                    // A record that can't be read takes its flag with it, so the counts still
+                    // meet and the lookup runs on the records that came.
+                    Debug.LogError(error.Message);
+                    gameManager.usersReady.RemoveAt(gameManager.usersReady.Count - 1);
                 });
             }
 

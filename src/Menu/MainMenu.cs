@@ -23,6 +23,9 @@ namespace CymeRo.Menu
         //Игровой менеджер:
         private GameManager gameManager;
 
+        //Пользователь, за языком которого следит меню:
+        private User languageUser;
+
         //Названия расс:
         string[] textAccess = new string[] { "alpha - ", "альфа - " };
 
@@ -143,8 +146,9 @@ namespace CymeRo.Menu
             inputFieldNickName.onValueChanged.AddListener(CheckText);
             inputFieldNickName.onEndEdit.AddListener(CheckNickName);
             gameManager.OnChgangeCurrentUserEvent += ChangeUser;
-            // Subscribes to the current user; ChangeUser subscribes again when the user object
-            // changes.
+            // Subscribes to the current user; ChangeUser moves the subscription when the user
+            // object changes.
+            languageUser = gameManager.thisUser;
             gameManager.thisUser.OnChgangeLanguageEvent += OnChangeLanguage;
             // Menu buttons stay hidden until Update sees the user record ready.
             EnabledButtonsUI(false);
@@ -158,7 +162,19 @@ namespace CymeRo.Menu
 
         private void ChangeUser(User curUser)
         {
+            languageUser.OnChgangeLanguageEvent -= OnChangeLanguage;
+            languageUser = curUser;
             gameManager.thisUser.OnChgangeLanguageEvent += OnChangeLanguage;
+        }
+
+        /// <summary>
+        /// Отписка закрытого меню от менеджера и пользователя
+        /// </summary>
+        private void OnDestroy()
+        {
+            gameManager.OnChgangeUserNameEvent -= ChangeUserName;
+            gameManager.OnChgangeCurrentUserEvent -= ChangeUser;
+            languageUser.OnChgangeLanguageEvent -= OnChangeLanguage;
         }
 
         private void OnChangeLanguage(int newLanguage)
@@ -269,7 +285,7 @@ namespace CymeRo.Menu
                 {
                     // Looked up by name every frame until found, since the render object may
                     // appear after this component.
-                    rotateRenderObject = GameObject.Find("RenderObject").GetComponent<UIRotateRenderObject>();
+                    rotateRenderObject = GameObject.Find("RenderObject")?.GetComponent<UIRotateRenderObject>();
                 }
 
                 if (!enteringNewUserNickName.activeSelf && rotateRenderObject != null)

@@ -36,8 +36,8 @@ namespace CymeRo.Menu
                 OnChangeValueSetting(slider.value);
             });
 
-            // Typed text is divided by 100, e.g. "75" sets 0.75; text that does not parse is
-            // ignored.
+            // Typed text is divided by factorValue, as the text is written, e.g. "75" sets 0.75
+            // with a factor of 100; text that does not parse is ignored.
             valueText.onValueChanged.AddListener((string a) =>
             {
                 float parsedValue;
@@ -45,8 +45,8 @@ namespace CymeRo.Menu
                 {
                     return;
                 }
-                ChangeValueSlider(parsedValue / 100);
-                OnChangeValueSetting(parsedValue / 100);
+                ChangeValueSlider(parsedValue / factorValue);
+                OnChangeValueSetting(parsedValue / factorValue);
             });
 
         }

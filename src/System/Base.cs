@@ -65,7 +65,7 @@ namespace CymeRo.System
         [Tooltip("Текущий уровень базы")]
         public int curLvlBase;
         private float timerQueuePurchase;
-        private float timerQueuePurchaseBase;
+        private float timerQueuePurchaseBase = -1f;
         private GameObject curBasePrefab;
 
         [HideInInspector]
@@ -265,7 +265,8 @@ namespace CymeRo.System
                     }
                     BuyUnit(curAIBehavior.procedurePurchasingUnits[curNumPurchasingUnits]);
                 }
-                // The AI upgrades up to level 3 at the same price LevelUpBase charges.
+                // The AI upgrades up to level 3 at the same price LevelUpBase charges, one level
+                // at a time, since LevelUpBase waits for an upgrade in progress to finish.
                 if (curLvlBase < 3 && gold >= thisBase.unitRaces[thisBase.numberUnitRace].raceBace.priceGold * curLvlBase)
                 {
                     LevelUpBase(curLvlBase + 1);
@@ -279,7 +280,8 @@ namespace CymeRo.System
         /// <param name="curLevel"></param>
         public void LevelUpBase(int curLevel)
         {
-            if (curLvlBase > 0 && gold >= thisBase.unitRaces[thisBase.numberUnitRace].raceBace.priceGold * curLvlBase)
+            // An upgrade starts only when none is in progress (-1), so no level is skipped.
+            if (curLvlBase > 0 && timerQueuePurchaseBase == -1f && gold >= thisBase.unitRaces[thisBase.numberUnitRace].raceBace.priceGold * curLvlBase)
             {
                 timerQueuePurchaseBase = thisBase.unitRaces[thisBase.numberUnitRace].raceBace.timePurchase * curLvlBase;
                 gold -= thisBase.unitRaces[thisBase.numberUnitRace].raceBace.priceGold * curLvlBase;
@@ -353,6 +355,7 @@ namespace CymeRo.System
                 gold -= curPriceGold;
                 QueuePurchase newQueue = new QueuePurchase();
                 newQueue.numberUnit = buyNumberUnit;
+                newQueue.priceGold = curPriceGold;
                 float curTimePurchase = thisBase.unitRaces[thisBase.numberUnitRace].unitTypes[buyNumberUnit].timePurchase;
                 if (bonusStats.Count != 0)
                 {
@@ -477,17 +480,19 @@ namespace CymeRo.System
             {
                 for (int i = 0; i < queuePurchasesList.Count; i++)
                 {
-                    UnitType curUnitType = thisBase.unitRaces[thisBase.numberUnitRace].unitTypes[queuePurchasesList[i].numberUnit];
                     if (uIManager != null)
                     {
 
                         if (uIManager.buttonUnits[queuePurchasesList[i].numberUnit] != null)
                             uIManager.buttonUnits[queuePurchasesList[i].numberUnit].buttonBusy.countBusy -= 1;
                     }
-                    gold += curUnitType.priceGold;
+                    // The price paid comes back, discount included.
+                    gold += queuePurchasesList[i].priceGold;
                 }
             }
             queuePurchasesList.Clear();
+            // The next purchase loads its own build time.
+            timerQueuePurchase = -10f;
         }
 
         /// <summary>
@@ -495,10 +500,16 @@ namespace CymeRo.System
         /// </summary>
         public void CancelQueueBase()
         {
-            // Setting 0 rather than -1 makes the next FixedUpdate finish an upgrade in progress at
-            // once; with none in progress (-1) there is nothing to finish.
+            // An upgrade in progress is dropped: the level returns to the one built and the gold
+            // LevelUpBase took for it comes back; with none in progress (-1) nothing changes.
             if (timerQueuePurchaseBase != -1f)
-                timerQueuePurchaseBase = 0;
+            {
+                curLvlBase--;
+                gold += thisBase.unitRaces[thisBase.numberUnitRace].raceBace.priceGold * curLvlBase;
+                timerQueuePurchaseBase = -1f;
+                if (uIManager != null)
+                    uIManager.buttonBuilding.buttonBusy.countBusy = 0;
+            }
         }
 
         /// <summary>
@@ -533,6 +544,8 @@ namespace CymeRo.System
         [HideInInspector]
         public float timerQueuePurchase;
 
+        [HideInInspector]
+        public int priceGold;
     }
 
     #region Scripts BASE

@@ -37,10 +37,27 @@ namespace CymeRo.System
         /// <param name="newUser"></param>
         private void SetupThisUser(User newUser)
         {
+            // The previous user's subscription is dropped, so only the current user's language
+            // changes the text.
+            if (thisUser != null)
+                thisUser.OnChgangeLanguageEvent -= SetText;
             thisUser = newUser;
             // Each new user gets its own subscription for language changes.
             thisUser.OnChgangeLanguageEvent += SetText;
             tmpText.text = texts[thisUser.GetLanguage()];
+        }
+
+        /// <summary>
+        /// Отписаться от менеджера и пользователя
+        /// </summary>
+        private void OnDestroy()
+        {
+            // A text destroyed before its Start has no subscription.
+            if (thisUser != null)
+            {
+                gameManager.OnChgangeCurrentUserEvent -= SetupThisUser;
+                thisUser.OnChgangeLanguageEvent -= SetText;
+            }
         }
 
         /// <summary>

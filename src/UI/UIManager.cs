@@ -43,6 +43,7 @@ namespace CymeRo.UI
         public GameObject pausedWindow;
 
         private int _language = 0;
+        private User languageUser;
         public int language { get => _language; private set => _language = value; }
 
         [Header(text: "Нижняя панель")]
@@ -103,9 +104,10 @@ namespace CymeRo.UI
         private void Awake()
         {
             gameManager = GameObject.Find("GameManager").GetComponent<GameManager>();
-            // The language handler is subscribed on the current user and again on every user
+            // The language handler is subscribed on the current user and moved on every user
             // change, so the label follows whoever is logged in.
             gameManager.OnChgangeCurrentUserEvent += ChangeUser;
+            languageUser = gameManager.thisUser;
             gameManager.thisUser.OnChgangeLanguageEvent += OnChangeLanguage;
             language = gameManager.thisUser.GetLanguage();
 
@@ -135,7 +137,19 @@ namespace CymeRo.UI
 
         private void ChangeUser(User curUser)
         {
+            languageUser.OnChgangeLanguageEvent -= OnChangeLanguage;
+            languageUser = curUser;
             gameManager.thisUser.OnChgangeLanguageEvent += OnChangeLanguage;
+            language = curUser.GetLanguage();
+        }
+
+        /// <summary>
+        /// Отписка закрытого меню от менеджера и пользователя
+        /// </summary>
+        private void OnDestroy()
+        {
+            gameManager.OnChgangeCurrentUserEvent -= ChangeUser;
+            languageUser.OnChgangeLanguageEvent -= OnChangeLanguage;
         }
 
         private void OnChangeLanguage(int newLanguage)

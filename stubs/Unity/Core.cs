@@ -144,7 +144,7 @@ public class Behaviour : Component
     public bool enabled = true;
 }
 
-/// <summary>Scripts: Awake, Start, Update, FixedUpdate and OnTriggerEnter are found by reflection.</summary>
+/// <summary>Scripts: Awake, Start, Update, FixedUpdate, OnTriggerEnter and OnDestroy are found by reflection.</summary>
 public class MonoBehaviour : Behaviour
 {
     internal bool awoken, started;

@@ -19,7 +19,7 @@ public static class Host
 {
     internal sealed class Hooks
     {
-        internal MethodInfo awake, start, update, fixedUpdate, trigger;
+        internal MethodInfo awake, start, update, fixedUpdate, trigger, destroy;
     }
 
     sealed class Routine
@@ -202,7 +202,8 @@ public static class Host
                     start = Method(type, "Start"),
                     update = Method(type, "Update"),
                     fixedUpdate = Method(type, "FixedUpdate"),
-                    trigger = Method(type, "OnTriggerEnter", typeof(Collider))
+                    trigger = Method(type, "OnTriggerEnter", typeof(Collider)),
+                    destroy = Method(type, "OnDestroy")
                 };
             if (mb.hooks.start != null || mb.hooks.update != null || mb.hooks.fixedUpdate != null)
                 behaviours.Add(mb);
@@ -284,8 +285,13 @@ public static class Host
             obj.destroyed = true;
     }
 
+    /// <summary>OnDestroy runs on the scripts that were awoken, as Unity does.</summary>
     static void Kill(GameObject obj)
     {
+        if (!obj.destroyed)
+            foreach (Component comp in obj.components.ToArray())
+                if (comp is MonoBehaviour mb && mb.awoken && !mb.destroyed)
+                    Call(mb, mb.hooks.destroy);
         obj.destroyed = true;
         foreach (Component comp in obj.components)
             comp.destroyed = true;
