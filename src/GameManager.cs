@@ -42,8 +42,8 @@ namespace CymeRo
         }
         private bool isCheckUser;
 
-        public delegate void ChgangeUserName(string username);
-        public event ChgangeUserName OnChgangeUserNameEvent;
+        public delegate void ChangeUserName(string username);
+        public event ChangeUserName OnChangeUserNameEvent;
         /// <summary>
         /// Метод задающий данные пользователя Xsolla
         /// </summary>
@@ -81,8 +81,8 @@ namespace CymeRo
         public void SetUserName(string newUsername)
         {
             xsollaUsername = newUsername;
-            if (OnChgangeUserNameEvent != null)
-                OnChgangeUserNameEvent(xsollaUsername);
+            if (OnChangeUserNameEvent != null)
+                OnChangeUserNameEvent(xsollaUsername);
         }
 
         public bool isReadyUser {
@@ -90,7 +90,7 @@ namespace CymeRo
         }
 
         public delegate void CurrentUser(User thisUser);
-        public event CurrentUser OnChgangeCurrentUserEvent;
+        public event CurrentUser OnChangeCurrentUserEvent;
         public User thisUser {
             get; private set;
         }
@@ -101,8 +101,8 @@ namespace CymeRo
         public void SetCurrentUser(User newUser)
         {
             thisUser = newUser;
-            if(OnChgangeCurrentUserEvent != null)
-                OnChgangeCurrentUserEvent(thisUser);
+            if(OnChangeCurrentUserEvent != null)
+                OnChangeCurrentUserEvent(thisUser);
         }
 
         public bool demoUser {
@@ -170,8 +170,8 @@ namespace CymeRo
             thisUser = new User();
             gameSettings.gameManager = this;
 
-            OnChgangeUserNameEvent += PubclicNewUserName;
-            OnChgangeCurrentUserEvent += OnSetupUser;
+            OnChangeUserNameEvent += PubclicNewUserName;
+            OnChangeCurrentUserEvent += OnSetupUser;
 
             gameSettings.InstallationDB(URL_DB);
 

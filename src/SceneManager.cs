@@ -83,7 +83,7 @@ namespace CymeRo
         
         private void Start()
         {
-            gameManager.OnChgangeCurrentUserEvent += ChangeUser;
+            gameManager.OnChangeCurrentUserEvent += ChangeUser;
             ChangeUser(gameManager.thisUser);
         }
 
@@ -94,7 +94,7 @@ namespace CymeRo
         {
             // Each user signed in after a logout is followed too, as MainMenu and UIManager do.
             curUser.SelectRaceEvent += SetupSelectRace;
-            curUser.OnChasngeGraphicsEvent += ChangeGraphicsSetting;
+            curUser.OnChangeGraphicsEvent += ChangeGraphicsSetting;
             ChangeGraphicsSetting(curUser.GetGraphicsValue());
         }
 

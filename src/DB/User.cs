@@ -55,14 +55,14 @@ namespace CymeRo.DB
         #endregion
 
         #region События
-        public delegate void ChgangeLanguage(int newLanguage);
-        public event ChgangeLanguage OnChgangeLanguageEvent;
+        public delegate void ChangeLanguage(int newLanguage);
+        public event ChangeLanguage OnChangeLanguageEvent;
 
         public delegate void SelectRace(int numberRace);
         public event SelectRace SelectRaceEvent;
 
         public delegate void ChangeGraphics(int newGraphics);
-        public event ChangeGraphics OnChasngeGraphicsEvent;
+        public event ChangeGraphics OnChangeGraphicsEvent;
         #endregion
 
         #region База данных
@@ -184,7 +184,7 @@ namespace CymeRo.DB
         public void SetLanguage(int newLanguage)
         {
             language = newLanguage;
-            OnChgangeLanguageEvent?.Invoke(language);
+            OnChangeLanguageEvent?.Invoke(language);
         }
 
         /// <summary>
@@ -263,7 +263,7 @@ namespace CymeRo.DB
         public void SetGraphicsValue(int newGraphics)
         {
             graphicsValue = newGraphics;
-            OnChasngeGraphicsEvent?.Invoke(graphicsValue);
+            OnChangeGraphicsEvent?.Invoke(graphicsValue);
         }
 
         /// <summary>

@@ -142,14 +142,14 @@ namespace CymeRo.Menu
             // Requires a scene object named "GameManager" carrying a GameManager component;
             // without it Awake throws and the menu never starts.
             gameManager = GameObject.Find("GameManager").GetComponent<GameManager>();
-            gameManager.OnChgangeUserNameEvent += ChangeUserName;
+            gameManager.OnChangeUserNameEvent += ChangeUserName;
             inputFieldNickName.onValueChanged.AddListener(CheckText);
             inputFieldNickName.onEndEdit.AddListener(CheckNickName);
-            gameManager.OnChgangeCurrentUserEvent += ChangeUser;
+            gameManager.OnChangeCurrentUserEvent += ChangeUser;
             // Subscribes to the current user; ChangeUser moves the subscription when the user
             // object changes.
             languageUser = gameManager.thisUser;
-            gameManager.thisUser.OnChgangeLanguageEvent += OnChangeLanguage;
+            gameManager.thisUser.OnChangeLanguageEvent += OnChangeLanguage;
             // Menu buttons stay hidden until Update sees the user record ready.
             EnabledButtonsUI(false);
             logoutButton.gameManager = gameManager;
@@ -162,9 +162,9 @@ namespace CymeRo.Menu
 
         private void ChangeUser(User curUser)
         {
-            languageUser.OnChgangeLanguageEvent -= OnChangeLanguage;
+            languageUser.OnChangeLanguageEvent -= OnChangeLanguage;
             languageUser = curUser;
-            gameManager.thisUser.OnChgangeLanguageEvent += OnChangeLanguage;
+            gameManager.thisUser.OnChangeLanguageEvent += OnChangeLanguage;
         }
 
         /// <summary>
@@ -172,9 +172,9 @@ namespace CymeRo.Menu
         /// </summary>
         private void OnDestroy()
         {
-            gameManager.OnChgangeUserNameEvent -= ChangeUserName;
-            gameManager.OnChgangeCurrentUserEvent -= ChangeUser;
-            languageUser.OnChgangeLanguageEvent -= OnChangeLanguage;
+            gameManager.OnChangeUserNameEvent -= ChangeUserName;
+            gameManager.OnChangeCurrentUserEvent -= ChangeUser;
+            languageUser.OnChangeLanguageEvent -= OnChangeLanguage;
         }
 
         private void OnChangeLanguage(int newLanguage)

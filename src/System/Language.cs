@@ -27,7 +27,7 @@ namespace CymeRo.System
         {
             gameManager = GameObject.Find("GameManager").GetComponent<GameManager>();
             // Follows user changes so the text tracks the new user's language.
-            gameManager.OnChgangeCurrentUserEvent += SetupThisUser;
+            gameManager.OnChangeCurrentUserEvent += SetupThisUser;
             SetupThisUser(gameManager.thisUser);
         }
 
@@ -40,10 +40,10 @@ namespace CymeRo.System
             // The previous user's subscription is dropped, so only the current user's language
             // changes the text.
             if (thisUser != null)
-                thisUser.OnChgangeLanguageEvent -= SetText;
+                thisUser.OnChangeLanguageEvent -= SetText;
             thisUser = newUser;
             // Each new user gets its own subscription for language changes.
-            thisUser.OnChgangeLanguageEvent += SetText;
+            thisUser.OnChangeLanguageEvent += SetText;
             tmpText.text = texts[thisUser.GetLanguage()];
         }
 
@@ -55,8 +55,8 @@ namespace CymeRo.System
             // A text destroyed before its Start has no subscription.
             if (thisUser != null)
             {
-                gameManager.OnChgangeCurrentUserEvent -= SetupThisUser;
-                thisUser.OnChgangeLanguageEvent -= SetText;
+                gameManager.OnChangeCurrentUserEvent -= SetupThisUser;
+                thisUser.OnChangeLanguageEvent -= SetText;
             }
         }
 

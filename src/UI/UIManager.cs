@@ -106,9 +106,9 @@ namespace CymeRo.UI
             gameManager = GameObject.Find("GameManager").GetComponent<GameManager>();
             // The language handler is subscribed on the current user and moved on every user
             // change, so the label follows whoever is logged in.
-            gameManager.OnChgangeCurrentUserEvent += ChangeUser;
+            gameManager.OnChangeCurrentUserEvent += ChangeUser;
             languageUser = gameManager.thisUser;
-            gameManager.thisUser.OnChgangeLanguageEvent += OnChangeLanguage;
+            gameManager.thisUser.OnChangeLanguageEvent += OnChangeLanguage;
             language = gameManager.thisUser.GetLanguage();
 
             pausedButton.onClick.AddListener(OnPaused);
@@ -137,9 +137,9 @@ namespace CymeRo.UI
 
         private void ChangeUser(User curUser)
         {
-            languageUser.OnChgangeLanguageEvent -= OnChangeLanguage;
+            languageUser.OnChangeLanguageEvent -= OnChangeLanguage;
             languageUser = curUser;
-            gameManager.thisUser.OnChgangeLanguageEvent += OnChangeLanguage;
+            gameManager.thisUser.OnChangeLanguageEvent += OnChangeLanguage;
             language = curUser.GetLanguage();
         }
 
@@ -148,8 +148,8 @@ namespace CymeRo.UI
         /// </summary>
         private void OnDestroy()
         {
-            gameManager.OnChgangeCurrentUserEvent -= ChangeUser;
-            languageUser.OnChgangeLanguageEvent -= OnChangeLanguage;
+            gameManager.OnChangeCurrentUserEvent -= ChangeUser;
+            languageUser.OnChangeLanguageEvent -= OnChangeLanguage;
         }
 
         private void OnChangeLanguage(int newLanguage)
