@@ -170,7 +170,7 @@ namespace CymeRo
             thisUser = new User();
             gameSettings.gameManager = this;
 
-            OnChangeUserNameEvent += PubclicNewUserName;
+            OnChangeUserNameEvent += NewUserName;
             OnChangeCurrentUserEvent += OnSetupUser;
 
             gameSettings.InstallationDB(URL_DB);
@@ -355,9 +355,9 @@ namespace CymeRo
         }
 
         /// <summary>
-        /// Публичный метод задающий имя нового пользователя
+        /// Метод задающий имя нового пользователя
         /// </summary>
-        private void PubclicNewUserName(string newUserName)
+        private void NewUserName(string newUserName)
         {
             thisUser.NewUserName(newUserName);
         }

@@ -429,13 +429,13 @@ namespace CymeRo.DB
         /// </summary>
         int Required(int curLevel, bool isUnit)
         {
-            return isUnit ? GetRequiredToNextLevelelUnit(curLevel) : GetRequiredToNextLevelelBase(curLevel);
+            return isUnit ? GetRequiredToNextLevelUnit(curLevel) : GetRequiredToNextLevelBase(curLevel);
         }
 
         /// <summary>
         /// Опыт юнита до следующего уровня
         /// </summary>
-        public int GetRequiredToNextLevelelUnit(int curLevel)
+        public int GetRequiredToNextLevelUnit(int curLevel)
         {
             return 250 * curLevel;
         }
@@ -443,7 +443,7 @@ namespace CymeRo.DB
         /// <summary>
         /// Опыт базы до следующего уровня
         /// </summary>
-        public int GetRequiredToNextLevelelBase(int curLevel)
+        public int GetRequiredToNextLevelBase(int curLevel)
         {
             return 1000 * curLevel;
         }

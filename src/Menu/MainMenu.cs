@@ -130,7 +130,7 @@ namespace CymeRo.Menu
         private bool isSetupLevelRace;
         private bool accessAbility;
         private bool readyMenu;
-        private bool wipeBittonReady;
+        private bool wipeButtonReady;
         private bool logoutDemo;
         #endregion
 
@@ -209,7 +209,7 @@ namespace CymeRo.Menu
         {
             // Rewrites the field with the filtered text on every keystroke, so the nickname only
             // ever holds what TextFilter lets through.
-            inputFieldNickName.text = textFilter.CheckFiler(txt);
+            inputFieldNickName.text = textFilter.CheckFilter(txt);
         }
 
         private void CheckNickName(string name)
@@ -262,9 +262,9 @@ namespace CymeRo.Menu
                     }
 
                     // The flag keeps the wipe listener from being added more than once.
-                    if (gameManager.UserAdmin() && !wipeBittonReady)
+                    if (gameManager.UserAdmin() && !wipeButtonReady)
                     {
-                        wipeBittonReady = true;
+                        wipeButtonReady = true;
                         wipeButton.gameObject.SetActive(true);
                         wipeButton.onClick.AddListener(OnWipe);
                     }
@@ -367,7 +367,7 @@ namespace CymeRo.Menu
                 {
                     countLvl = 9;
                 }
-                int levelTotalExp = baseLevel.GetRequiredToNextLevelelBase( countLvl );
+                int levelTotalExp = baseLevel.GetRequiredToNextLevelBase( countLvl );
 
                 buttonsRace[t].experienceCountText.text = currentExperience.ToString() + "/" + levelTotalExp.ToString()
                     + " (Lvl: " + curUnitRace.GetBaseLevel().currentLevel + ")";
@@ -389,7 +389,7 @@ namespace CymeRo.Menu
                         {
                             countLvlUnit = 9;
                         }
-                        int levelTotalExpUnit = lvlUnit.GetRequiredToNextLevelelUnit(countLvlUnit);
+                        int levelTotalExpUnit = lvlUnit.GetRequiredToNextLevelUnit(countLvlUnit);
 
                         buttonsUnit[u].experienceCountText.text = currentExperienceUnit.ToString() + "/" + levelTotalExpUnit.ToString() + " (Lvl: " + lvlUnit.currentLevel + ")";
                         buttonsUnit[u].experienceProgressBar.fillAmount = 1.0f / ((levelTotalExpUnit * 0.01f) / (currentExperienceUnit * 0.01f));
@@ -488,7 +488,7 @@ namespace CymeRo.Menu
         /// <param name="numberRace"> Номер расы </param>
         /// <param name="numberUnit"> Номер юнита </param>
         /// <returns></returns>
-        public float GetBonusState(TypeStats typeStats, int numberRace, int numberUnit)
+        public float GetBonusStat(TypeStats typeStats, int numberRace, int numberUnit)
         {
             // Returns the bonus of the last matching learned ability, not a sum; 0 when none
             // matches.
@@ -535,10 +535,10 @@ namespace CymeRo.Menu
                 int countSecond = curAbility.bonusStats.Count;
                 for(int s = 0; s < countSecond; s++)
                 {
-                    Ability.Ability_BonusStats curBonusState = curAbility.bonusStats[s];
-                    if(curBonusState.indexAbility == indexBonus)
+                    Ability.Ability_BonusStats curBonusStats = curAbility.bonusStats[s];
+                    if(curBonusStats.indexAbility == indexBonus)
                     {
-                        ability_BonusStats = curBonusState;
+                        ability_BonusStats = curBonusStats;
                     }
                 }
             }

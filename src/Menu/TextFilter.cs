@@ -11,7 +11,7 @@ namespace CymeRo.Menu
         /// Оставляет в тексте только буквы и цифры
         /// </summary>
         /// <param name="text">Введённый текст</param>
-        public string CheckFiler(string text)
+        public string CheckFilter(string text)
         {
             return new string(text.Where(char.IsLetterOrDigit).ToArray());
         }

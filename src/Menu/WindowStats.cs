@@ -108,39 +108,39 @@ namespace CymeRo.Menu
                 nameWindow.text = unitRace.unitTypes[currentUnit].GetUnitName(mainMenu.language) + " (lvl: " + mainMenu.GetLevelDummy(currentRace, currentUnit) + ")";
 
                 float health = unitRace.unitTypes[currentUnit].health;
-                health += mainMenu.GetBonusState(TypeStats.health, currentRace, currentUnit);
+                health += mainMenu.GetBonusStat(TypeStats.health, currentRace, currentUnit);
                 healthCount.text = Mathf.FloorToInt(health).ToString();
 
                 float attack = curUnit.curWeapon.weaponCharacteristics.attack;
-                attack += mainMenu.GetBonusState(TypeStats.attack, currentRace, currentUnit);
+                attack += mainMenu.GetBonusStat(TypeStats.attack, currentRace, currentUnit);
                 attackCount.text = Mathf.FloorToInt(attack).ToString();
 
                 float armor = curUnit.armor;
-                armor += mainMenu.GetBonusState(TypeStats.armor, currentRace, currentUnit);
+                armor += mainMenu.GetBonusStat(TypeStats.armor, currentRace, currentUnit);
                 armorCount.text = Mathf.FloorToInt(armor).ToString();
 
                 float dodgeMelee = unitRace.unitTypes[currentUnit].dodgeMelee;
-                dodgeMelee += mainMenu.GetBonusState(TypeStats.dodgeMelee, currentRace, currentUnit);
+                dodgeMelee += mainMenu.GetBonusStat(TypeStats.dodgeMelee, currentRace, currentUnit);
                 dodgeMeleeCount.text = string.Format("{0:N2}", dodgeMelee) + "%";
 
                 float priceGold = unitRace.unitTypes[currentUnit].priceGold;
                 // Price and purchase time bonuses are subtracted: a bonus makes these values
                 // smaller.
-                priceGold -= mainMenu.GetBonusState(TypeStats.priceGold, currentRace, currentUnit);
+                priceGold -= mainMenu.GetBonusStat(TypeStats.priceGold, currentRace, currentUnit);
                 goldCount.text = Mathf.FloorToInt(priceGold).ToString();
 
                 float timePurchase = unitRace.unitTypes[currentUnit].timePurchase;
-                timePurchase -= mainMenu.GetBonusState(TypeStats.timePurchase, currentRace, currentUnit);
+                timePurchase -= mainMenu.GetBonusStat(TypeStats.timePurchase, currentRace, currentUnit);
                 timeCount.text = string.Format("{0:N2}", timePurchase);
 
                 float attackSpeedFactor = unitRace.unitTypes[currentUnit].attackSpeedFactor;
-                attackSpeedFactor += mainMenu.GetBonusState(TypeStats.speedAttack, currentRace, currentUnit);
+                attackSpeedFactor += mainMenu.GetBonusStat(TypeStats.speedAttack, currentRace, currentUnit);
                 attackSpeedCount.text = string.Format("{0:N2}", attackSpeedFactor);
 
                 // Movement value is weapon attack speed times unit move speed, with the move bonus
                 // then added.
                 float attackSpeed = curUnit.curWeapon.weaponCharacteristics.attackSpeed * (unitRace.unitTypes[currentUnit].speedMove);
-                attackSpeed += mainMenu.GetBonusState(TypeStats.speedMove, currentRace, currentUnit);
+                attackSpeed += mainMenu.GetBonusStat(TypeStats.speedMove, currentRace, currentUnit);
                 attackMoveCount.text = Mathf.FloorToInt(attackSpeed).ToString();
             }
         }

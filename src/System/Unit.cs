@@ -177,7 +177,7 @@ namespace CymeRo.System
                 return;
 
             if (!aITarget.CheckTarget())
-                FindeHitPoint();
+                FindHitPoint();
             Fight();
         }
 
@@ -210,7 +210,7 @@ namespace CymeRo.System
         /// <summary>
         /// Найти точку попадания базы противника
         /// </summary>
-        private void FindeHitPoint()
+        private void FindHitPoint()
         {
             // Until the enemy base has hit points of this weapon's type (not built yet), the
             // building itself is struck.
