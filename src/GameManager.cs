@@ -61,13 +61,13 @@ namespace CymeRo
                     string data = Regex.Replace(newData, @"[ \r\n\t]", "");
                     // The ID starts five characters after the first "id". This skips the key and
                     // the three characters that follow it.
-                    int indexStart = data.IndexOf(nameID) + 5, _length = data.Length;
-                    int _lengthXsollaId = 36;
-                    // Example: length 100 with "id" at 10 gives indexStart 15 and indexEdn 49. The
+                    int indexStart = data.IndexOf(nameID) + 5, length = data.Length;
+                    int lengthXsollaId = 36;
+                    // Example: length 100 with "id" at 10 gives indexStart 15 and indexEnd 49. The
                     // first Remove cuts characters 51 to 99 and the second drops the first 15.
                     // That leaves the 36-character id that begins at indexStart.
-                    int indexEdn = _length - (indexStart + _lengthXsollaId);
-                    data = data.Remove(indexStart + _lengthXsollaId, indexEdn);
+                    int indexEnd = length - (indexStart + lengthXsollaId);
+                    data = data.Remove(indexStart + lengthXsollaId, indexEnd);
                     data = data.Remove(0, indexStart);
                     CheckThisUser(data);
                 }
@@ -284,9 +284,9 @@ namespace CymeRo
                 }
             }
 
-            // Quits only when the menu state is the enum's first value, and only after a 0.3 s
+            // Quits only in the Authorization menu state, and only after a 0.3 s
             // delay.
-            if(closeGame && (int) menuStateMachine._state == 0)
+            if(closeGame && menuStateMachine._state == MenuState.Authorization)
             {
                 closeGame = false;
                 Invoke(nameof(OnCloseGame), 0.3f);

@@ -69,12 +69,12 @@ namespace CymeRo
             if(!isStartLoad)
             {
                 isStartLoad = true;
-                AsyncOperation _operation = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(1);
-                while (!_operation.isDone)
+                AsyncOperation operation = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(1);
+                while (!operation.isDone)
                 {
                     // Unity reports load progress only up to 0.9 before activation, so this
                     // division maps it to 0–1. For example, 0.45 shows as 50%.
-                    float progress = _operation.progress / 0.9f;
+                    float progress = operation.progress / 0.9f;
                     progressBar.fillAmount = progress;
                     progressText.text = string.Format("{0:0}%", progress * 100f);
                     yield return null;

@@ -273,15 +273,15 @@ namespace CymeRo
                     }
                     else
                     {
-                        float calcul = 0f;
+                        float winRate = 0f;
                         if(gameManager.thisUser.GetBattleCount() != 0)
                         {
-                            calcul = (float)gameManager.thisUser.GetBattleWinCount() / gameManager.thisUser.GetBattleCount();
+                            winRate = (float)gameManager.thisUser.GetBattleWinCount() / gameManager.thisUser.GetBattleCount();
                         }
 
                         // A win rate under 25% also weakens the AI. For example, 2 wins in 10
                         // battles gives 0.2.
-                        if (calcul < 0.25f)
+                        if (winRate < 0.25f)
                         {
                             curBase.bonusAI = -0.1f;
                         }

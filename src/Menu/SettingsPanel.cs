@@ -88,20 +88,20 @@ namespace CymeRo.Menu
 
         void CheckMaxValue(string curValue)
         {
-            float curIntValue;
-            if (!float.TryParse(curValue, out curIntValue))
+            float curNumber;
+            if (!float.TryParse(curValue, out curNumber))
             {
                 return;
             }
 
             // Only the upper bound is enforced; a typed value above maxValue is cut down to it,
             // and the value, text and slider are set through factorValue.
-            if(curIntValue > maxValue)
+            if(curNumber > maxValue)
             {
-                curIntValue = maxValue;
+                curNumber = maxValue;
             }
 
-            SetValueSetting(curIntValue / factorValue);
+            SetValueSetting(curNumber / factorValue);
 
         }
     }

@@ -139,9 +139,9 @@ namespace CymeRo.Menu
 
                 // Movement value is weapon attack speed times unit move speed, with the move bonus
                 // then added.
-                float attackSpeed = curUnit.curWeapon.weaponCharacteristics.attackSpeed * (unitRace.unitTypes[currentUnit].speedMove);
-                attackSpeed += mainMenu.GetBonusStat(TypeStats.speedMove, currentRace, currentUnit);
-                attackMoveCount.text = Mathf.FloorToInt(attackSpeed).ToString();
+                float speedMove = curUnit.curWeapon.weaponCharacteristics.attackSpeed * (unitRace.unitTypes[currentUnit].speedMove);
+                speedMove += mainMenu.GetBonusStat(TypeStats.speedMove, currentRace, currentUnit);
+                attackMoveCount.text = Mathf.FloorToInt(speedMove).ToString();
             }
         }
 

@@ -619,17 +619,16 @@ namespace CymeRo.System
         private void Shoot()
         {
             cooldownTimer = cooldown;
-            Vector3 targetS = transform.position;
             GameObject newShell = Instantiate(shell);
-            newShell.transform.position = targetS;
+            newShell.transform.position = transform.position;
             // The Shell component sits on the shell's first child.
-            Shell newShell2 = newShell.transform.GetChild(0).GetComponent<Shell>();
-            newShell2.attackPoint = this;
-            newShell2.target = target;
+            Shell newShellComponent = newShell.transform.GetChild(0).GetComponent<Shell>();
+            newShellComponent.attackPoint = this;
+            newShellComponent.target = target;
             Vector3 newPositionShell = targetTransform.position;
             // The shell is aimed 2 units above the target's feet.
             newPositionShell.y += 2f;
-            newShell2.StartShell(newPositionShell);
+            newShellComponent.StartShell(newPositionShell);
         }
 
         /// <summary>
@@ -639,20 +638,20 @@ namespace CymeRo.System
         {
             if (targetTransform != null)
             {
-                Vector3 myT = transform.position;
-                Vector3 targetT = targetTransform.position;
-                myT.y = 0;
-                targetT.y = 0;
+                Vector3 curPosition = transform.position;
+                Vector3 targetPosition = targetTransform.position;
+                curPosition.y = 0;
+                targetPosition.y = 0;
                 // Distance is measured on the ground plane, with 3 units of leeway.
-                float curDistance = Vector3.Distance(myT, targetT) - 3;
+                float curDistance = Vector3.Distance(curPosition, targetPosition) - 3;
                 float curDamage = damage - target.armor;
                 // A value from 0 to 99 must exceed dodgeMelee: dodge 30 lets 69 of 100 hits land.
-                int curChange = Random.Range(0, 100);
+                int curChance = Random.Range(0, 100);
                 // An AI side's damage is scaled by (1 + bonusAI): -0.1 is ten percent weaker,
                 // 0.1 ten percent stronger.
                 if (myBase.aI)
                     curDamage *= (1 + myBase.bonusAI);
-                if (curDamage > 0 && curDistance <= distanceAttack && curChange > target.dodgeMelee)
+                if (curDamage > 0 && curDistance <= distanceAttack && curChance > target.dodgeMelee)
                 {
                     target.health -= curDamage;
                     if (!myBase.aI)
@@ -713,8 +712,8 @@ namespace CymeRo.System
         private void Update()
         {
             int minAttackedM = 100;
-            int higherBasePointsMeleeCount = hitPointsMelee.Count;
-            for (int i = 0; i < higherBasePointsMeleeCount; i++)
+            int countHitPointsMelee = hitPointsMelee.Count;
+            for (int i = 0; i < countHitPointsMelee; i++)
             {
                 if (hitPointsMelee[i].attackingUnits.Count + 1 < minAttackedM)
                     minAttackedM = hitPointsMelee[i].attackingUnits.Count + 1;
@@ -723,8 +722,8 @@ namespace CymeRo.System
 
 
             int minAttackedR = 100;
-            int higherBasePointsRangeCount = hitPointsRange.Count;
-            for (int i = 0; i < higherBasePointsRangeCount; i++)
+            int countHitPointsRange = hitPointsRange.Count;
+            for (int i = 0; i < countHitPointsRange; i++)
             {
                 if (hitPointsRange[i].attackingUnits.Count + 1 < minAttackedR)
                     minAttackedR = hitPointsRange[i].attackingUnits.Count + 1;
@@ -749,8 +748,8 @@ namespace CymeRo.System
         {
             // Drops at most one unit per frame: one that has died or is now aiming at a different
             // transform.
-            int lowerUnit = attackingUnits.Count;
-            for (int i = 0; i < lowerUnit; i++)
+            int countUnits = attackingUnits.Count;
+            for (int i = 0; i < countUnits; i++)
             {
                 if (attackingUnits[i].health <= 0 || attackingUnits[i].aITarget.targetTransform != transform)
                 {
@@ -849,10 +848,10 @@ namespace CymeRo.System
                 {
                     // A building hands the target to every attack point that has none and leaves
                     // busy points alone.
-                    List<BaseAttackPoint> curAtackPoints = unit.thisBase.attackPoints;
-                    for (int i = 0; i < curAtackPoints.Count; i++)
+                    List<BaseAttackPoint> curAttackPoints = unit.thisBase.attackPoints;
+                    for (int i = 0; i < curAttackPoints.Count; i++)
                     {
-                        BaseAttackPoint curPoints = curAtackPoints[i];
+                        BaseAttackPoint curPoints = curAttackPoints[i];
                         if (curPoints.targetTransform == null)
                         {
                             curPoints.FixedTarget(targetPosition);
@@ -881,10 +880,10 @@ namespace CymeRo.System
                 }
                 else
                 {
-                    float curDistanceEnemy = Vector3.Distance(unit.transform.position, allyTarget[i].transform.position);
-                    if (curDistanceEnemy < minDistanceAlly)
+                    float curDistanceAlly = Vector3.Distance(unit.transform.position, allyTarget[i].transform.position);
+                    if (curDistanceAlly < minDistanceAlly)
                     {
-                        minDistanceAlly = curDistanceEnemy;
+                        minDistanceAlly = curDistanceAlly;
                         newNumberTargetAlly = i + 1;
                     }
                 }

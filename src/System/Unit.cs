@@ -248,11 +248,11 @@ namespace CymeRo.System
             Unit curTarget = aITarget.targetUnit;
             float curDamage = curWeapon.weaponCharacteristics.attack - curTarget.armor;
             // A value from 0 to 99 must exceed dodgeMelee: dodge 30 lets 69 of 100 strikes land.
-            int curChange = Random.Range(0, 100);
+            int curChance = Random.Range(0, 100);
             // An AI side is scaled as its towers are: bonusAI -0.1 is ten percent weaker.
             if (myBase.aI)
                 curDamage *= (1 + myBase.bonusAI);
-            if (curDamage > 0 && curChange > curTarget.dodgeMelee)
+            if (curDamage > 0 && curChance > curTarget.dodgeMelee)
             {
                 curTarget.health -= curDamage;
                 // The player's unit types learn from the damage they deal.

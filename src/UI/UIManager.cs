@@ -173,7 +173,7 @@ namespace CymeRo.UI
                 buttonUnits[a].textButton.SetText(playerBase.thisBase.unitRaces[playerBase.thisBase.numberUnitRace].unitTypes[a].GetUnitName(language));
                 buttonUnits[a].textPriceFood.SetText(playerBase.thisBase.unitRaces[playerBase.thisBase.numberUnitRace].unitTypes[a].priceFood.ToString());
 
-                float pg = playerBase.thisBase.unitRaces[playerBase.thisBase.numberUnitRace].unitTypes[a].priceGold;
+                float priceGold = playerBase.thisBase.unitRaces[playerBase.thisBase.numberUnitRace].unitTypes[a].priceGold;
                 // The gold discount applies only if bonuses exist, the unit has the bonus ability
                 // and its index is not zero. For example, a 100 price with a bonus count of 20
                 // shows 80.
@@ -183,33 +183,33 @@ namespace CymeRo.UI
                     {
                         if (playerBase.GetCurrentBonus(TypeStats.priceGold).indexAbility != 0)
                         {
-                            pg = pg - playerBase.GetCurrentBonus(TypeStats.priceGold).GetBonusCount(pg);
+                            priceGold = priceGold - playerBase.GetCurrentBonus(TypeStats.priceGold).GetBonusCount(priceGold);
                         }
                     }
                 }
-                buttonUnits[a].textPriceGold.SetText(pg.ToString());
+                buttonUnits[a].textPriceGold.SetText(priceGold.ToString());
 
                 // Preparation time gets the same reduction rule as gold, using the timePurchase
                 // bonus.
-                float tp = playerBase.thisBase.unitRaces[playerBase.thisBase.numberUnitRace].unitTypes[a].timePurchase;
+                float timePurchase = playerBase.thisBase.unitRaces[playerBase.thisBase.numberUnitRace].unitTypes[a].timePurchase;
                 if (playerBase.bonusStats.Count != 0)
                 {
                     if (playerBase.thisUser.GetLevelRace(playerBase.thisBase.numberUnitRace).GetLevelCurrentUnit(a).GetNumberAbility(playerBase.GetCurrentBonus(TypeStats.timePurchase).indexAbility) != 0)
                     {
                         if (playerBase.GetCurrentBonus(TypeStats.timePurchase).indexAbility != 0)
                         {
-                            tp = tp - playerBase.GetCurrentBonus(TypeStats.timePurchase).GetBonusCount(tp);
+                            timePurchase = timePurchase - playerBase.GetCurrentBonus(TypeStats.timePurchase).GetBonusCount(timePurchase);
                         }
                     }
                 }
-                buttonUnits[a].textPurchase.SetText(tp.ToString() + " s.");
+                buttonUnits[a].textPurchase.SetText(timePurchase.ToString() + " s.");
             }
 
             // Registers this manager on the player base so the base can reach the UI.
             playerBase.uIManager = this;
 
-            int rSize = uIEnter.Length;
-            for (int a = 0; a < rSize; a++)
+            int countEnter = uIEnter.Length;
+            for (int a = 0; a < countEnter; a++)
             {
                 // Each menu panel drives both scene cameras; cameraObjects needs at least two
                 // entries.
@@ -335,19 +335,18 @@ namespace CymeRo.UI
 
             rewardName.text = rewardText + ":";
 
-            int lvlUnit;
             Base plBase = sceneManager.bases[sceneManager.playerNumber];
 
-            lvlUnit = plBase.thisBase.numberUnitRace;
+            int numberRace = plBase.thisBase.numberUnitRace;
 
-            rewardBaseName.text = plBase.thisBase.unitRaces[lvlUnit].raceBace.GetRaceName(language);
+            rewardBaseName.text = plBase.thisBase.unitRaces[numberRace].raceBace.GetRaceName(language);
             rewardBaseExp.text = "+" + expBase;
 
             for (int a = 0; a < rewardUnitsName.Length; a++)
             {
-                UnitType ut = plBase.thisBase.unitRaces[lvlUnit].unitTypes[a];
+                UnitType curUnitType = plBase.thisBase.unitRaces[numberRace].unitTypes[a];
 
-                rewardUnitsName[a].text = ut.GetUnitName(language);
+                rewardUnitsName[a].text = curUnitType.GetUnitName(language);
                 rewardUnitsExp[a].text = "+" + expUnit[a];
             }
         }
