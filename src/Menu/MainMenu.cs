@@ -451,8 +451,7 @@ namespace CymeRo.Menu
 
                 // A tier holds one or two choices; the second button is hidden when there is only
                 // one.
-                if (curDummy.unitRaces[numberSelectRace].unitTypes[curNumberDummyType].abilities[curLevelUnit.exploredAbilityCount].
-                    bonusStats.Count == 2)
+                if (abilities.bonusStats.Count == 2)
                 {
                     abilityLearningName[1].transform.parent.gameObject.SetActive(true);
                     abilityLearningName[1].text = abilities.bonusStats[1].GetAbilityName(this.language);

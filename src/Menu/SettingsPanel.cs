@@ -66,7 +66,7 @@ namespace CymeRo.Menu
         {
             if (newValue != 0)
             {
-                valueText.text = Mathf.FloorToInt((factorValue) * newValue).ToString();
+                valueText.text = Mathf.FloorToInt(factorValue * newValue).ToString();
             }
             else
             {

@@ -24,8 +24,8 @@ namespace CymeRo.UI
 
         public void OnNextScene(int nextScene)
         {
-            // Menu state 20 starts a battle, so supply is spent before the menu switches.
-            if (nextScene == 20) //Старт битвы
+            // The GameMenu state starts a battle, so supply is spent before the menu switches.
+            if (nextScene == (int)MenuState.GameMenu) //Старт битвы
             {
                 gameManager.thisUser.SpendSupply();
             }

@@ -42,9 +42,8 @@ namespace CymeRo.UI
         [Tooltip("Окно паузы")]
         public GameObject pausedWindow;
 
-        private int _language = 0;
         private User languageUser;
-        public int language { get => _language; private set => _language = value; }
+        public int language { get; private set; }
 
         [Header(text: "Нижняя панель")]
         [Space()]
@@ -386,7 +385,7 @@ namespace CymeRo.UI
             float graphicsValue = graphicsSetting.valueSetting;
             // The slider value from 0 to 1 maps to graphics steps 0 to 5 by truncation, so 0.99
             // gives 4. InstallSetting divides by 5 to map back.
-            gameManager.thisUser.SetGraphicsValue((int)((float)graphicsValue * 5f));
+            gameManager.thisUser.SetGraphicsValue((int)(graphicsValue * 5f));
 
             gameManager.thisUser.SetVolumeGameValue(volumeGameSetting.valueSetting);
             Vector2 camSens = Vector2.zero;
