@@ -26,7 +26,7 @@ namespace CymeRo.Menu
         //Пользователь, за языком которого следит меню:
         private User languageUser;
 
-        //Названия расс:
+        //Приставка версии по языкам:
         string[] textAccess = new string[] { "alpha - ", "альфа - " };
 
         //Уровни расс пользователя:

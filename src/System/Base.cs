@@ -450,8 +450,8 @@ namespace CymeRo.System
                 UnitType curUnit = thisBase.unitRaces[raceNumber].unitTypes[cntUnitTypes];
                 if (cntUnitTypes == numberUnit)
                 {
-                    int cntAbilits = curUnit.abilities.Count;
-                    for (int i = 0; i < cntAbilits; i++)
+                    int cntAbilities = curUnit.abilities.Count;
+                    for (int i = 0; i < cntAbilities; i++)
                     {
                         Abilities newAbility = curUnit.abilities[i];
 
